@@ -6,8 +6,6 @@ using TELRELIN.Debug.Loggers;
 using TELRELIN.GameData;
 using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Network.Protocols.WebServer;
-using TELRELIN.Sound;
 using TELRELIN.Tasks;
 using TELRELIN.Tasks.Base;
 
@@ -112,6 +110,10 @@ public static class GData
     {
         get
         {
+            if (!string.IsNullOrEmpty(gameMainObject.m_PatchURL))
+            {
+                return gameMainObject.m_PatchURL;
+            }
             switch (g_PatchType)
             {
                 case PatchType.FY_ANDROID:

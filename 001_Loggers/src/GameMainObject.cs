@@ -5,11 +5,8 @@ using TELRELIN.GameData;
 using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.Network.Protocols.WebServer;
-using TELRELIN.Sound;
 using TELRELIN.Tasks;
 using TELRELIN.Tasks.Base;
-using Oblefen.Tasks;
 using System.Xml;
 using System.IO;
 
@@ -55,6 +52,10 @@ public class GameMainObject : MonoBehaviour
 
     // 語系
     public GData.FontType g_FontType;
+
+    public string m_ServerIP = "127.0.0.1";
+    public ushort m_ServerPort = 7000;
+    public string m_PatchURL = string.Empty;
 
     /// <summary>
     /// Whether to show FPS.

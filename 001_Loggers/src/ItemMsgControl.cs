@@ -1,6 +1,5 @@
 using UnityEngine;
 using TELRELIN;
-using MogoEngine.Events;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 /// <summary>

@@ -6,8 +6,8 @@ using TELRELIN.Network;
 using TELRELIN.Network.Protocols;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.GameData;
-using FY.NetworkTasks;
-using FY.Tasks.Base;
+using TELRELIN.NetworkTasks;
+using TELRELIN.Tasks.Base;
 
 /// <summary>
 /// Main screen controller, one instance reached through g_Instance. It owns the status bar and

@@ -34,7 +34,7 @@ public class PatcherMainObject : MonoBehaviour
 
         m_UpdateSucess = false;
 
-        m_ProtocolVersion = TELRELIN.Network.ProtocolID.PROTOCOL_VERSION.ToString("x");
+        m_ProtocolVersion = TELRELIN.Network.ProtocolID.Version.ToString("x");
 
         m_uTotalCRC = 0;
     }

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TELRELIN;
-using Mogo.Util;
-using Mogo.FSM;
-using TELRELIN.Const;
 using TELRELIN.GameData;
 
 /// <summary>

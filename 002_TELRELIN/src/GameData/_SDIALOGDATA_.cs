@@ -1,5 +1,6 @@
 namespace TELRELIN.GameData
 {
+    using System.Collections;
     using System.Collections.Generic;
 
     /// <summary>
@@ -30,9 +31,18 @@ namespace TELRELIN.GameData
             this.cHorizontal = _GAMEDATA_<uint, _SDIALOGDATA_>.GetByte("horizontal");
             this.pCaller = _GAMEDATA_<uint, _SDIALOGDATA_>.GetString("caller");
             this.pContent = _GAMEDATA_<uint, _SDIALOGDATA_>.GetString("content");
-            // Every row is indexed, group 0 included; the same group and id twice throws, and
-            // nothing shown clears this list before a reload.
+            // Every row is indexed, group 0 included; the same group and id twice throws; Load
+            // clears this list before a reload.
             DialogCollection.Add((this.uGroup * 0x100000000UL) + base.id, this);
+        }
+
+        public static void Load(List<Hashtable> Data_list)
+        {
+            if (Data_list != null)
+            {
+                DialogCollection.Clear();
+            }
+            _GAMEDATA_<_SDIALOGDATA_>.Load(Data_list);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 namespace TELRELIN.GameData
 {
+    using System.Collections;
     using System.Collections.Generic;
 
     /// <summary>
@@ -9,8 +10,8 @@ namespace TELRELIN.GameData
     public class _STORYDATA_ : _GAMEDATA_<_STORYDATA_>
     {
         /// <summary>
-        /// There is no Load override here that clears these lists, so loading the data a second
-        /// time would add existing ids again and throw.
+        /// Load clears these lists before a new table, so loading the data a second time does
+        /// not add existing ids again.
         /// </summary>
         protected static SortedList<uint, _STORYDATA_> MaidMainStory = new SortedList<uint, _STORYDATA_>();
         protected static SortedList<uint, _STORYDATA_> WitchMainStory = new SortedList<uint, _STORYDATA_>();
@@ -84,6 +85,18 @@ namespace TELRELIN.GameData
                     ConnectStory.Add(base.id, this);
                     break;
             }
+        }
+
+        public static void Load(List<Hashtable> Data_list)
+        {
+            if (Data_list != null)
+            {
+                MaidMainStory.Clear();
+                WitchMainStory.Clear();
+                AdventurerStory.Clear();
+                ConnectStory.Clear();
+            }
+            _GAMEDATA_<_STORYDATA_>.Load(Data_list);
         }
 
         public static SortedList<uint, _STORYDATA_> GetAdventurerStory() =>

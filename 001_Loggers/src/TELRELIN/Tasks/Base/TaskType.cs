@@ -1,0 +1,9 @@
+namespace TELRELIN.Tasks.Base
+{
+    public enum TaskType
+    {
+        TitleTask,
+        FieldTask,
+        NetworkTask,
+    }
+}

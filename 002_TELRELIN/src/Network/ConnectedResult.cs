@@ -1,0 +1,8 @@
+namespace TELRELIN.Network
+{
+	public enum ConnectedResult
+	{
+		Success = 0,
+		TimeOut,
+	}
+}

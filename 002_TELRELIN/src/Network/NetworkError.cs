@@ -1,0 +1,10 @@
+namespace TELRELIN.Network
+{
+	public enum NetworkError
+	{
+		Success = 0,
+		InvalidStatus,
+		APIExcepted,
+		Overflow,
+	}
+}

@@ -1,0 +1,6 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class C2M_AwardRecord : ProtocolBase
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class C2M_CreateBattle : ProtocolBase
+	{
+		public uint point;
+	}
+}

@@ -1,0 +1,8 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class M2C_CreateBattle : ProtocolBase
+	{
+		public byte result;
+		public uint point;
+	}
+}

@@ -1,0 +1,8 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class M2C_FenceExpand : ProtocolBase
+	{
+		public int nFenceLimit;
+		public long lPoint;
+	}
+}

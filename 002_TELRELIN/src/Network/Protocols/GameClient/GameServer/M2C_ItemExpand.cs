@@ -1,0 +1,8 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class M2C_ItemExpand : ProtocolBase
+	{
+		public int nItemLimit;
+		public long lPoint;
+	}
+}

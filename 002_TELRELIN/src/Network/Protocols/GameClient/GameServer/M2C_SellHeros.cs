@@ -1,0 +1,9 @@
+namespace TELRELIN.Network.Protocols.GameClient.GameServer
+{
+	public class M2C_SellHeros : ProtocolBase
+	{
+		public byte result;
+		public long[] Heros;
+		public long lMoney;
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for NGUI's UICamera: the Camera on the same object (input events come as SendMessage from the host).
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    public new Camera camera
+    {
+        get { return GetComponent<Camera>(); }
+    }
+}
