@@ -40,10 +40,10 @@ public class MainScreenTests
 	}
 
 	// a tab, then frames until its window stands with the touch blocker off
-	static void Tab(GameHarness h, MainScreenControll m, string pTab, W eWnd, bool bMark = true)
+	static void Tab(GameHarness h, MainScreenControll m, string pTab, W eWnd)
 	{
 		h.Tap(MAIN, pTab);
-		Assert.True(h.RunUntil(() => m.m_NowWnd == eWnd && !(bMark && m.TransparentMark.activeSelf) && Engine.Find("NowLoading(Clone)") == null, 300), pTab);
+		Assert.True(h.RunUntil(() => m.m_NowWnd == eWnd && !m.TransparentMark.activeSelf && Engine.Find("NowLoading(Clone)") == null, 300), pTab);
 		h.Frame(2);
 	}
 
@@ -167,7 +167,7 @@ public class MainScreenTests
 				{ MainScreenControll.NextWnd.ITEMSELL, HeroWndControl.Scene.ITEMLIST } };
 			foreach (var One in pHeros)
 			{
-				Tab(h, m, "DrawOnClick", W.DRAW, false);
+				Tab(h, m, "DrawOnClick", W.DRAW);
 				m.m_NextWnd = One.Key;
 				Tab(h, m, "HeroOnClick", W.HERO);
 				Assert.Equal(One.Value, m.m_HeroWndControl.m_NowScene);

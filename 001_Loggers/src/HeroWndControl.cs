@@ -133,10 +133,14 @@ public class HeroWndControl : MonoBehaviour
         else if (m_HeroOrganizeControl != null && m_NowScene == Scene.ORGANIZE)
             m_HeroOrganizeControl.ChangeScene(pNextWnd);
         else
-        {
-            m_MainScreenControll.LoadNextWnd(pNextWnd);
-            Destroy(gameObject);
-        }
+            StartCoroutine(Leave(pNextWnd));
+    }
+
+    private System.Collections.IEnumerator Leave(string pNextWnd)
+    {
+        yield return new WaitForEndOfFrame();
+        m_MainScreenControll.LoadNextWnd(pNextWnd);
+        Destroy(gameObject);
     }
 
     ////////////////////////////////ITEMLIST////////////////////////////////
