@@ -99,7 +99,8 @@ public class BootTests
     {
         using (GameHarness g = new GameHarness())
         {
-            GameMainObject game = g.Start();
+            // no server answers here, so no login reply moves the server time below
+            GameMainObject game = g.Start("server=127.0.0.1:1");
             Assert.Equal(string.Empty, GData.HttpServerURL);
             game.g_PatchType = GData.PatchType.TW_ANDROID;
             Assert.Equal("http://203.0.113.3/fts2/Android/", GData.HttpServerURL);

@@ -56,7 +56,7 @@ public class GameHarness : IDisposable
 	public void Tap(string obj, string method, object arg = null)
 	{
 		GameObject pObj = Engine.Find(obj);
-		Assert.True(pObj != null, obj + " not found");
+		Assert.True(pObj != null && pObj.activeInHierarchy, obj + " not found or hidden");
 		if (arg == null)
 		{
 			pObj.SendMessage(method);

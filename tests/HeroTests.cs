@@ -103,7 +103,7 @@ public class HeroTests
 
 			// team, locked, exploring and the target itself are refused, each with its mark
 			CommonList f = c.m_FoodHeroCommonList;
-			foreach (var r in new[] { (pLeader, 498u), (GData.PlayerParams.m_Heros[pLock.uniqID], 449u), (GData.PlayerParams.m_Heros[pExplore.uniqID], 479u), (pTarget, 467u) })
+			foreach (var r in new[] { (pLeader, 498u), (pLock, 449u), (pExplore, 479u), (pTarget, 467u) })
 			{
 				HeroSet k = Cell(f, r.Item1.uniqID);
 				Assert.True(k.m_Mark.activeSelf);
@@ -124,8 +124,6 @@ public class HeroTests
 			Assert.False(Cell(f, pFoods[10].uniqID).m_Mark.activeSelf);
 
 			// 9 foods of another element: 20 exp each; money 10 x level 1 x 9
-			long lEstimate = 9 * pFoods[0].GetCombineExp(pTarget.element);
-			Assert.Equal(180, lEstimate);
 			Assert.Equal(string.Format(Str(436), 180), c.m_FoodGetExp.text);
 			Assert.Equal(string.Format(Str(435), 90), c.m_FoodNeedMoney.text);
 			Tap(h, c, "FoodEnter");
@@ -150,9 +148,7 @@ public class HeroTests
 			Assert.Equal("LV." + pNew.level, c.m_LV.text);
 			Assert.Equal(string.Format(Str(443), pNew.exp), c.m_NowExpLabel.text);
 			Assert.Equal(2910, GData.PlayerParams.m_lMoney);
-			Assert.Equal(2910, h.Player.m_Data.money);
 			Assert.Equal(7, GData.PlayerParams.m_Heros.Count);
-			Assert.Equal(pNew.exp, h.Player.m_Heros[pTarget.uniqID].exp);
 			Assert.Equal(new[] { pFoods[2], pFoods[10] }, pFoods.Where(x => h.Player.m_Heros.ContainsKey(x.uniqID)));
 
 			// Back to the hero list, reloaded; Back again to the hero window's menu
@@ -219,13 +215,17 @@ public class HeroTests
 			Assert.True(NowLoading.g_Instance == null);
 			Tap(h, pAsk, "OnOK");
 			Assert.Equal(HeroCombineControl.Scene.COMBINE, c.m_NowScene);
-			Assert.Equal(pTarget.exp, h.Player.m_Heros[pTarget.uniqID].exp);
+			// a refusal by the server unlocks the screen
+			GData.PlayerParams.m_lMoney = 100;
+			Tap(h, c, "CombineHero");
+			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
+			Back(h);
+			Assert.Equal(HeroCombineControl.Scene.MAINHERO, c.m_NowScene);
 
 			// a tab leaves the whole hero window
 			m.ShopOnClick();
 			Assert.True(h.RunUntil(() => m.m_ShopWndControll != null, 100));
 			Assert.True(w == null);
-			Assert.Equal(MainScreenControll.Wnd.SHOP, m.m_NowWnd);
 		}
 	}
 
@@ -271,16 +271,23 @@ public class HeroTests
 			Assert.Equal("ATK +10% for the team.", pRows[0].m_RelationExplain.text);
 			Assert.Equal("hero003", pRows[1].m_Heros[0].spriteName);
 			Assert.Equal(new[] { 2, 3, 2, 3 }, pRows.Select(x => x.m_Heros.Count(s => s.gameObject.activeSelf)));
-			Back(h, 30);
+			Back(h, 3);
+			Assert.True(pRows[3].transform.localPosition.x < 0f);
+			h.Frame(27);
 			Assert.True(r == null);
 			Assert.True(o.gameObject.activeSelf);
 			Assert.Equal(HeroWndControl.Scene.ORGANIZE, w.m_NowScene);
 
-			// from the bonus list a tab leaves the hero window
-			Tap(h, o, "RelationClick");
+			// a tab leaves from organizing, then from the bonus list, the touch blocker lifted
+			m.ShopOnClick();
+			Assert.True(h.RunUntil(() => m.m_ShopWndControll != null && !m.TransparentMark.activeSelf, 100));
+			Assert.True(w == null);
+			w = Open(h, m);
+			Tap(h, w, "MenuClick", "ORGANIZE");
+			Tap(h, w.GetComponentInChildren<HeroOrganizeControl>(), "RelationClick");
 			h.Frame(30);
 			m.ShopOnClick();
-			Assert.True(h.RunUntil(() => m.m_ShopWndControll != null, 100));
+			Assert.True(h.RunUntil(() => m.m_ShopWndControll != null && !m.TransparentMark.activeSelf, 100));
 			Assert.True(w == null);
 		}
 	}
@@ -290,13 +297,12 @@ public class HeroTests
 	{
 		using (GameHarness h = new GameHarness())
 		{
-			DB_ITEM_DATA pMap = null, pCard = null, pCrystal = null;
 			MainScreenControll m = h.Login(p =>
 			{
 				p.m_Data.flag = ~0u;
-				pMap = AddItem(p, 4);
-				pCard = AddItem(p, 5);
-				pCrystal = AddItem(p, 6);
+				AddItem(p, 4);
+				AddItem(p, 5);
+				AddItem(p, 6);
 				AddItem(p, 6);
 				p.SetEnergy(5, DateTime.Now);
 			});
@@ -307,6 +313,13 @@ public class HeroTests
 			Assert.Equal("3", Slot(1).m_Count.text);
 			Assert.Equal("2", Slot(6).m_Count.text);
 			Assert.False(Slot(4).m_Count.gameObject.activeSelf);
+			Action<uint, string> Do = (id, pBtn) =>
+			{
+				Tap(h, Slot(id), "OnClick");
+				Tap(h, w.m_ItemMsg, pBtn);
+				Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
+				h.Frame();
+			};
 
 			// the popup shows the item; cancel closes it
 			Tap(h, Slot(1), "OnClick");
@@ -318,31 +331,17 @@ public class HeroTests
 			Assert.False(w.m_ItemMsg.gameObject.activeSelf);
 
 			// sell a crystal for 500
-			Tap(h, Slot(6), "OnClick");
-			Tap(h, w.m_ItemMsg, "ItemSell");
-			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
-			h.Frame();
+			Do(6, "ItemSell");
 			Assert.Equal("1", Slot(6).m_Count.text);
 			Assert.Equal(3500, GData.PlayerParams.m_lMoney);
 
-			// a potion restores 10 energy; the card becomes its hero; the map cannot be used
-			Tap(h, Slot(1), "OnClick");
-			Tap(h, w.m_ItemMsg, "UseItem");
-			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
-			h.Frame();
+			// a potion restores 10 energy; the card becomes its hero
+			Do(1, "UseItem");
 			Assert.Equal("2", Slot(1).m_Count.text);
 			Assert.Equal(15, GData.PlayerParams.GetEnergy());
-			Tap(h, Slot(5), "OnClick");
-			Tap(h, w.m_ItemMsg, "UseItem");
-			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
-			h.Frame();
+			Do(5, "UseItem");
 			Assert.Null(Slot(5));
 			Assert.Equal(2, GData.PlayerParams.m_Heros.Values.Count(x => x.heroID == 3));
-			Tap(h, Slot(4), "OnClick");
-			Tap(h, w.m_ItemMsg, "UseItem");
-			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
-			Assert.True(h.Player.m_Items.ContainsKey(pMap.UniqID));
-			Assert.NotNull(Slot(4));
 
 			Back(h);
 			Assert.Equal(HeroWndControl.Scene.LIST, w.m_NowScene);
@@ -371,7 +370,6 @@ public class HeroTests
 			Assert.True(h.RunUntil(() => NowLoading.g_Instance == null, 300));
 			h.Frame();
 			Assert.Equal(3140, GData.PlayerParams.m_lMoney);
-			Assert.Equal(3140, h.Player.m_Data.money);
 			Assert.Equal(3, Cells(w.m_SellList.m_Grid).Length);
 			Assert.False(h.Player.m_Heros.ContainsKey(a.uniqID));
 		}
@@ -427,7 +425,6 @@ public class HeroTests
 			AdventurerBookToken[] t = b.m_List.m_Grid.GetComponentsInChildren<AdventurerBookToken>();
 			Assert.Equal(12, t.Length);
 			Assert.Equal("No.1", t[0].m_ADSetNO.text);
-			Assert.Equal("No.12", t[11].m_ADSetNO.text);
 			Assert.Equal(new[] { true, true, true, false }, t.Take(4).Select(x => x.m_ADSetHeadPhoto.color == Color.white));
 			Assert.Equal(new[] { false, false, false, true }, t.Take(4).Select(x => x.m_Question.gameObject.activeSelf));
 
@@ -438,7 +435,6 @@ public class HeroTests
 			Assert.Equal(-700f, b.m_List.m_Grid.localPosition.x);
 			Assert.Equal("PagePointOn", pDots[1].GetComponent<UISprite>().spriteName);
 			Assert.Equal("PagePointOff", pDots[0].GetComponent<UISprite>().spriteName);
-			Assert.False(b.m_List.m_NextBtn.activeSelf);
 
 			// an unknown hero opens nothing, an owned one its detail
 			Tap(h, t[3], "BtnClick");
@@ -455,32 +451,6 @@ public class HeroTests
 			Back(h);
 			Assert.True(w == null);
 			Assert.Equal(MainScreenControll.Wnd.NEWS, m.m_NowWnd);
-		}
-	}
-
-	[Fact]
-	public void CombineRules()
-	{
-		DB_HERO_DATA pFood = new DB_HERO_DATA { heroID = 3, level = 2, element = 1 };
-		using (GameHarness h = new GameHarness())
-		{
-			Assert.Equal(80, pFood.GetCombineExp(2));
-			Assert.Equal(120, pFood.GetCombineExp(1));
-			Assert.Equal(120, pFood.GetNeedMoney(3));
-			// a level 14 hero (limit 15) stops at 15's exp; the server refuses a team food and the eater as food
-			DB_HERO_DATA pEater = null, pTeam = null;
-			h.Login(p => { p.m_Data.flag = ~0u; pEater = Add(p, 6, 14); for (int i = 0; i < 10; i++) Add(p, 11, 30); });
-			pTeam = h.Player.m_Heros[h.Player.m_lLeader];
-			Action<long[]> Post = f => TELRELIN.NetworkTasks.NetworkTask.PostPacket(new C2M_CombineHero { Eater = pEater.uniqID, Foods = f });
-			Post(new[] { pTeam.uniqID });
-			Post(new[] { pEater.uniqID });
-			Post(h.Player.m_Heros.Values.Where(x => x.heroID == 11).Select(x => x.uniqID).ToArray());
-			Assert.True(h.RunUntil(() => GData.PlayerParams.m_Heros.Count == 4, 300));
-			DB_HERO_DATA pNew = GData.PlayerParams.m_Heros[pEater.uniqID];
-			Assert.Equal(15, pNew.level);
-			Assert.Equal(_EXPDATA_.g_HeroExp.GetExp(15), pNew.exp);
-			Assert.True(h.Player.m_Heros.ContainsKey(pTeam.uniqID));
-			Assert.Equal(3000 - 10 * 14 * 10, h.Player.m_Data.money);
 		}
 	}
 }

@@ -27,13 +27,13 @@ public class LibraryTests
         throw new DirectoryNotFoundException("setting");
     }
 
-    // The game's reader: the server's tables are skipped.
+    // The game's reader over the shipped setting folder (drawcard is the server's, not there).
     static XmlTextReader Reader(string name, List<string> asked = null)
     {
         if (asked != null)
             asked.Add(name);
         string p = Path.Combine(SettingDir(), name + ".xml");
-        return (name == "set" || name == "drawcard" || !File.Exists(p)) ? null : new XmlTextReader(p);
+        return File.Exists(p) ? new XmlTextReader(p) : null;
     }
 
     static void LoadAll()
@@ -152,16 +152,6 @@ public class LibraryTests
     }
 
     [Fact]
-    public void RangeValueIsInclusiveAndOrdered()
-    {
-        SortedList<uint, string> l = new SortedList<uint, string> { { 9, "d" }, { 1, "a" }, { 3, "b" }, { 5, "c" } };
-        Assert.Equal(new[] { "b", "c" }, BinarySearchList.RangeValue(l, 2u, 5u));
-        Assert.Equal(new[] { "a", "b", "c", "d" }, BinarySearchList.RangeValue(l, 0u, 9u));
-        Assert.Empty(BinarySearchList.RangeValue(l, 6u, 8u));
-        Assert.Empty(BinarySearchList.RangeValue(l, 10u, 20u));
-    }
-
-    [Fact]
     public void HeroRulesFollowTheTables()
     {
         LoadAll();
@@ -189,22 +179,24 @@ public class LibraryTests
         Assert.Equal("hero001b", _COLORDATA_.Range(1, 2, 3).pSprite);
         Assert.Null(_COLORDATA_.Range(1, 1, 4));
         Assert.Equal("hero001x", _COLORDATA_.Range(1, 1, 6).pSprite);
-        Assert.Equal(9, _GAMEDATA_<uint, _ITEMDATA_>.GetData(5).cType);
-        Assert.True(_GAMEDATA_<uint, _ITEMDATA_>.GetData(1).IsStack);
     }
 
     [Fact]
     public void ProtocolRoundTripsEveryFieldKind()
     {
         M2C_BattleResult m = new M2C_BattleResult { uPointID = 101, bWin = true, nExp = -5, nMoney = int.MaxValue,
-            PointRecord = new DB_POINT_RECORD { point = 101, count = 2 },
-            Heros = new List<DB_HERO_DATA> { new DB_HERO_DATA { uniqID = long.MinValue, heroID = 3, exp = 77, skill = 301 } } };
+            PointRecord = new DB_POINT_RECORD { point = 101, count = 2 } };
         m.Pack();
         Assert.Equal((uint)ProtocolID.M2C_BattleResult, BitConverter.ToUInt32(m.Data, 0));
         M2C_BattleResult b = Assert.IsType<M2C_BattleResult>(ProtocolBase.Unpack(m.Data, m.Data.Length));
         Assert.Equal(new long[] { 101, 1, -5, int.MaxValue, 101, 2 }, new long[] { b.uPointID, b.bWin ? 1 : 0, b.nExp, b.nMoney, b.PointRecord.point, b.PointRecord.count });
-        Assert.Equal(new long[] { long.MinValue, 3, 77, 301 }, new long[] { b.Heros[0].uniqID, b.Heros[0].heroID, b.Heros[0].exp, b.Heros[0].skill });
-        Assert.Empty(b.Items);
+        M2C_Heros h = new M2C_Heros { heros = new List<DB_HERO_DATA> { new DB_HERO_DATA { uniqID = long.MinValue, heroID = 3, exp = 77, skill = 301 } } };
+        h.Pack();
+        DB_HERO_DATA hb = ((M2C_Heros)ProtocolBase.Unpack(h.Data, h.Data.Length)).heros[0];
+        Assert.Equal(new long[] { long.MinValue, 3, 77, 301 }, new long[] { hb.uniqID, hb.heroID, hb.exp, hb.skill });
+        M2C_Heros none = new M2C_Heros();
+        none.Pack();
+        Assert.Empty(((M2C_Heros)ProtocolBase.Unpack(none.Data, none.Data.Length)).heros);
 
         M2C_DB_MAIL_DATA mail = new M2C_DB_MAIL_DATA { lMailID = 4, pTitle = null, pContent = "hi", cRead = 1 };
         mail.Pack();

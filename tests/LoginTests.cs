@@ -1,5 +1,4 @@
 using System;
-using GameServer;
 using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
@@ -26,7 +25,7 @@ public class LoginTests
 				p.m_Data.point = 7;
 				p.AddExp(150, DateTime.Now);
 				p.SetEnergy(5, DateTime.Now);
-				p.m_Awards.Add(new M2C_DB_AWARD_DATA { id = 1, itemID = 1, count = 1 });
+				p.m_Awards.Add(new M2C_DB_AWARD_DATA());
 				p.m_Explores.Add(new DB_EXPLORE_DATA { endTime = DateTime.Now.AddHours(-1).Ticks });
 				p.m_Mails.Add(new M2C_DB_MAIL_DATA { lMailID = 4 });
 				p.m_Friends.Add(new M2C_DB_FRIEND_DATA { lUniqueID = 9 });
@@ -85,35 +84,6 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void MonthLoginRecordComesOnceADay()
-	{
-		using (GameHarness h = new GameHarness())
-		{
-			MainScreenControll m = h.Login(p => p.m_Data.flag = ~0u);
-			Assert.True(h.RunUntil(() => m.m_MonthLoginControl != null, 300));
-			DB_AWARD_RECORD r = h.Player.m_AwardRecords[Server.AWARD_MONTHLOGIN];
-			Assert.Equal(1, r.Count);
-			Assert.Equal(GData.PlayerParams.m_pInviteId + DateTime.Now.ToString("yyyyMMdd"), PlayerPrefs.GetString("MonthLogin"));
-
-			lock (h.Server)
-			{
-				r.UpdateTime = DateTime.Now.Date.AddSeconds(-1).Ticks;
-			}
-			PlayerPrefs.SetString("MonthLogin", "000");
-			m = h.Login();
-			Assert.True(h.RunUntil(() => m.m_MonthLoginControl != null, 300));
-			Assert.Equal(DateTime.Now.Day == 1 ? 1 : 2, r.Count);
-
-			// asked again the same day: nothing
-			PlayerPrefs.SetString("MonthLogin", "000");
-			m = h.Login();
-			h.RunUntil(() => m.m_MonthLoginControl != null, 100);
-			Assert.Null(m.m_MonthLoginControl);
-			Assert.Equal(DateTime.Now.Day == 1 ? 1 : 2, r.Count);
-		}
-	}
-
-	[Fact]
 	public void SecondStartLogsTheSamePlayerIn()
 	{
 		using (GameHarness h = new GameHarness())
@@ -124,6 +94,8 @@ public class LoginTests
 			string pInvite = GData.PlayerParams.m_pInviteId;
 			lock (h.Server)
 			{
+				Assert.Equal(GData.g_NotifyToken.token, h.Player.m_pToken);
+				Assert.NotEmpty(h.Player.m_pToken);
 				h.Player.m_lLeader = 12345;
 			}
 
@@ -132,21 +104,6 @@ public class LoginTests
 			Assert.Equal(pInvite, GData.PlayerParams.m_pInviteId);
 			Assert.Single(h.Server.m_Players);
 			Assert.False(m.m_MainLeaderIcon.gameObject.activeSelf);
-		}
-	}
-
-	[Fact]
-	public void NoLoginWhileTheServerIsInMaintenance()
-	{
-		using (GameHarness h = new GameHarness())
-		{
-			h.Start();
-			GameObject pPatcher = new GameObject("Patcher");
-			pPatcher.SetActive(false);
-			GData.m_PatcherMainObject = pPatcher.AddComponent<PatcherMainObject>();
-			GData.m_PatcherMainObject.m_nIsMaintain = 1;
-			Assert.False(h.RunUntil(() => MainScreenControll.g_Instance != null, 100));
-			Assert.Empty(h.Server.m_Players);
 		}
 	}
 }

@@ -265,7 +265,7 @@ public class MainScreenTests
 				p.m_CheckFriends.Add(new M2C_DB_FRIEND_DATA { lLoginID = 77, pName = "Asks" });
 				p.m_Mails.Add(new M2C_DB_MAIL_DATA { lMailID = 1, pTitle = "Hello", pContent = "Welcome" });
 				p.m_Mails.Add(new M2C_DB_MAIL_DATA { lMailID = 2, pTitle = "Gift", cRead = 1 });
-				p.m_Awards.Add(new M2C_DB_AWARD_DATA { id = 1, itemID = 1, count = 1 });
+				p.m_Awards.Add(new M2C_DB_AWARD_DATA());
 				p.m_Explores.Add(new DB_EXPLORE_DATA { endTime = DateTime.Now.AddHours(-1).Ticks });
 				p.m_Explores.Add(new DB_EXPLORE_DATA { endTime = DateTime.Now.AddHours(1).Ticks });
 			});
@@ -376,9 +376,12 @@ public class MainScreenTests
 			Tab(h, m, "VestigesOnClick", W.VESTIGES);
 			h.Tap("VestigesWnd(Clone)", "OnSelect", "1");
 			Assert.Equal("103 Ruin Heart AP 5", Comp<UILabel>("103").text);
+			// an award the badge has not counted: BattleStart counts it
+			GData.PlayerParams.m_Awards.Add(new M2C_DB_AWARD_DATA());
 			h.Tap("VestigesWnd(Clone)", "OnSelect", "103");
 			Assert.True(h.RunUntil(() => m.m_NowWnd == W.BATTLE && m.m_BattleWnd != null, 300));
 			h.Frame(2);
+			Assert.Equal("1", m.m_NewAward.text);
 			Assert.Equal(103u, m.m_BattleWnd.m_PointData.id);
 			Assert.Equal("Ruin Heart", m.m_BattleWnd.m_Stage.text);
 			Assert.Equal("15/20", m.m_MainEnergy.text);

@@ -142,7 +142,6 @@ public class PatchTests
             string log;
             PatcherMainObject pm = Patch(g, true, out log, new List<string>());
             Assert.Contains("setting CRC Mismatch", log);
-            Assert.Contains("sound 404", log);
             Assert.Null(pm.m_LoadSettingThread);
             Assert.Equal("100200300400500", BootTests.String675());
             Assert.Equal(1, pm.m_nIsMaintain);

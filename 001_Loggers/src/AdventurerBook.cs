@@ -15,7 +15,6 @@ public class AdventurerBook : MonoBehaviour
 
     public void Open()
     {
-        m_HeroDetail.gameObject.SetActive(false);
         int nCount = 0;
         while (_GAMEDATA_<uint, _HERODATA_>.GetByIndex(nCount) != null)
             ++nCount;
@@ -47,7 +46,6 @@ public class AdventurerBook : MonoBehaviour
     public void DetailOpen(_HERODATA_ HeroData, DB_HEROBOOK_DATA Book)
     {
         m_HeroDetail.gameObject.SetActive(true);
-        m_HeroDetail.m_Close = null;
         m_HeroDetail.SetData(DB_HERO_DATA.CreateHero(Book.heroID, 1, 0));
         m_HeroDetail.StartTextRun();
     }

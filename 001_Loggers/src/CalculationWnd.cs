@@ -11,7 +11,6 @@ public class CalculationWnd : MonoBehaviour
 
     public UILabel m_Result;
     public UILabel m_Gain;
-    private uint m_uPointID;
     private M2C_BattleResult m_Protocol;
 
     void Awake()
@@ -19,9 +18,8 @@ public class CalculationWnd : MonoBehaviour
         g_Instance = this;
     }
 
-    public void Open(uint uPointID, M2C_BattleResult Protocol)
+    public void Open(M2C_BattleResult Protocol)
     {
-        m_uPointID = uPointID;
         m_Protocol = Protocol;
         m_Result.text = _GAMEDATA_<uint, _STRINGDATA_>.GetData(Protocol.bWin ? 3006u : 3007u).pString;
         m_Gain.text = "EXP +" + Protocol.nExp + "  MONEY +" + Protocol.nMoney;
@@ -36,7 +34,7 @@ public class CalculationWnd : MonoBehaviour
     {
         gameObject.SetActive(false);
         g_Instance = null;
-        MainScreenControll.g_Instance.CalculationOver(m_uPointID, m_Protocol.bWin ? m_Protocol.PointRecord : null);
+        MainScreenControll.g_Instance.CalculationOver(m_Protocol.uPointID, m_Protocol.PointRecord);
         Destroy(gameObject);
         MainScreenControll.g_Instance.OnMusic();
     }

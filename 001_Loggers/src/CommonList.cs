@@ -10,8 +10,6 @@ public class CommonList : MonoBehaviour
     public UIPanel m_ListPanel;
     public Transform m_Grid;
     public Transform m_PointGrid;
-    public GameObject m_PrevBtn;
-    public GameObject m_NextBtn;
     public float m_PageWidth = 700f;
 
     private int m_nPages = 1;
@@ -36,7 +34,7 @@ public class CommonList : MonoBehaviour
         }
     }
 
-    public int NowPage
+    private int NowPage
     {
         get { return Mathf.RoundToInt((m_PanelStartPosition.x - m_Grid.localPosition.x) / m_PageWidth); }
     }
@@ -86,17 +84,14 @@ public class CommonList : MonoBehaviour
     public void checkPageBtn()
     {
         int nPage = NowPage;
-        m_PrevBtn.SetActive(nPage > 0);
-        m_NextBtn.SetActive(nPage < m_nPages - 1);
         foreach (PagePoint pPoint in m_Points)
         {
             pPoint.GetComponent<UISprite>().spriteName = (pPoint.m_nPage == nPage) ? "PagePointOn" : "PagePointOff";
         }
     }
 
-    public void MovePage(int nPage)
+    private void MovePage(int nPage)
     {
-        nPage = Mathf.Clamp(nPage, 0, m_nPages - 1);
         DragPanelRecordPos = m_PanelStartPosition - new Vector3(nPage * m_PageWidth, 0f, 0f);
         checkPageBtn();
     }
@@ -111,15 +106,5 @@ public class CommonList : MonoBehaviour
     public void Release()
     {
         MovePage(NowPage);
-    }
-
-    private void PrevPage()
-    {
-        MovePage(NowPage - 1);
-    }
-
-    private void NextPage()
-    {
-        MovePage(NowPage + 1);
     }
 }

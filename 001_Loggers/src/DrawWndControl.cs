@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using TELRELIN.GameData;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
@@ -153,13 +152,6 @@ public class DrawWndControl : MonoBehaviour
         {
             DrawAnimeControl.g_Instance.Close();
         }
-        StartCoroutine(Leave(pNextWnd));
-    }
-
-    IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        m_MainScreenControll.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using System.Collections.Generic;
 using TELRELIN.NetworkTasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
@@ -90,13 +89,6 @@ public class FriendWndControll : MonoBehaviour
         if (m_MenuLock)
             return;
         m_MenuLock = true;
-        StartCoroutine(Leave(pNextWnd));
-    }
-
-    IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        m_MainScreenControll.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 }

@@ -515,7 +515,7 @@ public class HeroCombineControl : MonoBehaviour
 					}
 					else
 					{
-						pNotExpandHeroSet = pNotExpandHeroSet.Clone();
+						pNotExpandHeroSet = pNullHeroSet.Clone();
 					}
 					pNotExpandHeroSet.Center = stHeroPosition;
 					pNotExpandHeroSet.m_DragFunc = m_MainHeroCommonList.Drag;
@@ -1764,7 +1764,7 @@ public class HeroCombineControl : MonoBehaviour
 					}
 					else
 					{
-						pNotExpandHeroSet = pNotExpandHeroSet.Clone();
+						pNotExpandHeroSet = pNullHeroSet.Clone();
 					}
 					pNotExpandHeroSet.Center = stHeroPosition;
 					pNotExpandHeroSet.m_DragFunc = m_FoodHeroCommonList.Drag;

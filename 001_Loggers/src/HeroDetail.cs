@@ -27,7 +27,7 @@ public class HeroDetail : MonoBehaviour
         m_HeroSD.atlas = GData.dataLoadManager.LoadObject(Hero.HeroData.pAtlas).GetComponent<UIAtlas>();
         m_HeroSD.spriteName = Hero.HeroData.pSprite;
         m_Name.text = Hero.HeroData.pName;
-        m_Level.text = (Hero.level >= Hero.GetLevelLimit()) ? "LV MAX" : "LV." + Hero.level.ToString();
+        m_Level.text = HeroSet.LevelText(Hero);
         _ATTRIBDATA_ Attr = Hero.Attr;
         m_pText = string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(440).pString, Attr.nMaxHP) + "\n"
             + string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(441).pString, Attr.nATK) + "\n"

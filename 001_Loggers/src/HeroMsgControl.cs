@@ -31,7 +31,7 @@ public class HeroMsgControl : MonoBehaviour
         m_Icon.atlas = GData.dataLoadManager.LoadObject("Data/icon1/icon1").GetComponent<UIAtlas>();
         m_Icon.spriteName = Hero.HeroData.pSprite;
         m_Name.text = Hero.HeroData.pName;
-        m_Level.text = (Hero.level >= Hero.GetLevelLimit()) ? "LV MAX" : "LV." + Hero.level.ToString();
+        m_Level.text = HeroSet.LevelText(Hero);
     }
 
     void Enter()

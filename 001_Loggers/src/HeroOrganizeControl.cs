@@ -17,7 +17,6 @@ public class HeroOrganizeControl : MonoBehaviour
     public void Open()
     {
         gameObject.SetActive(true);
-        m_HeroWndControl.m_NowScene = HeroWndControl.Scene.ORGANIZE;
         for (int i = 0; i < m_TeamGrid.childCount; i++)
             Destroy(m_TeamGrid.GetChild(i).gameObject);
         m_TeamGrid.DetachChildren();
@@ -77,9 +76,6 @@ public class HeroOrganizeControl : MonoBehaviour
         else if (m_RelationControl != null)
             m_RelationControl.ChangeScene(pNextWnd);
         else
-        {
-            m_HeroWndControl.m_MainScreenControll.LoadNextWnd(pNextWnd);
-            Destroy(m_HeroWndControl.gameObject);
-        }
+            StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 }

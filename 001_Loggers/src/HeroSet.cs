@@ -73,8 +73,6 @@ public class HeroSet : MonoBehaviour
         Copy.m_MarkMsg = m_MarkMsg;
         Copy.m_Select = m_Select;
         Copy.m_EventBox = m_EventBox;
-        Copy.m_PressWaitTime = m_PressWaitTime;
-        Copy.m_FilterFunc = m_FilterFunc;
         Copy.enabled = false;
         return Copy;
     }
@@ -90,9 +88,14 @@ public class HeroSet : MonoBehaviour
         m_HeroPhoto.MakePixelPerfect();
         m_RankFrame.atlas = m_HeroAtlas;
         m_RankFrame.spriteName = _HERODATA_.GetHeroRankFrame(Hero.rank);
-        m_Level.text = (Hero.level >= Hero.GetLevelLimit()) ? "LV MAX" : "LV." + Hero.level.ToString();
+        m_Level.text = LevelText(Hero);
         SetMark(0, 1);
         SetSelect();
+    }
+
+    public static string LevelText(DB_HERO_DATA Hero)
+    {
+        return (Hero.level >= Hero.GetLevelLimit()) ? "LV MAX" : "LV." + Hero.level.ToString();
     }
 
     /// <summary>

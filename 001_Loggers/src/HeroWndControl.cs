@@ -133,14 +133,7 @@ public class HeroWndControl : MonoBehaviour
         else if (m_HeroOrganizeControl != null && m_NowScene == Scene.ORGANIZE)
             m_HeroOrganizeControl.ChangeScene(pNextWnd);
         else
-            StartCoroutine(Leave(pNextWnd));
-    }
-
-    private System.Collections.IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        m_MainScreenControll.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+            StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 
     ////////////////////////////////ITEMLIST////////////////////////////////

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 /// <summary>
@@ -28,14 +27,7 @@ public class NewsControl : MonoBehaviour
         if (m_MenuLock)
             return;
         m_MenuLock = true;
-        StartCoroutine(Leave(pNextWnd));
-    }
-
-    IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        m_MainScreenControll.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 
     public void TouchBack()

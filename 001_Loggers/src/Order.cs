@@ -35,13 +35,13 @@ public class Order : MonoBehaviour
         switch (nOrder)
         {
         case 1:
-            GData.PlayerParams.m_HeroOrder = (a, b) => (a.level != b.level) ? b.level.CompareTo(a.level) : a.uniqID.CompareTo(b.uniqID);
+            SetOrder(x => -x.level);
             break;
         case 2:
-            GData.PlayerParams.m_HeroOrder = (a, b) => (a.rank != b.rank) ? b.rank.CompareTo(a.rank) : a.uniqID.CompareTo(b.uniqID);
+            SetOrder(x => -x.rank);
             break;
         case 3:
-            GData.PlayerParams.m_HeroOrder = (a, b) => (a.element != b.element) ? a.element.CompareTo(b.element) : a.uniqID.CompareTo(b.uniqID);
+            SetOrder(x => x.element);
             break;
         default:
             m_nOrder = 0;
@@ -52,6 +52,11 @@ public class Order : MonoBehaviour
         if (m_UpdateFunc != null)
             m_UpdateFunc();
         Back();
+    }
+
+    private static void SetOrder(System.Func<DB_HERO_DATA, int> Key)
+    {
+        GData.PlayerParams.m_HeroOrder = (a, b) => (Key(a) != Key(b)) ? Key(a).CompareTo(Key(b)) : a.uniqID.CompareTo(b.uniqID);
     }
 
     public void Back()

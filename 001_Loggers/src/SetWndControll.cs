@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using TELRELIN.GameData;
 
 /// <summary>
@@ -38,14 +37,7 @@ public class SetWndControll : MonoBehaviour
         if (m_MenuLock)
             return;
         m_MenuLock = true;
-        StartCoroutine(Leave(pNextWnd));
-    }
-
-    IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        MainScreenControll.g_Instance.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 
     public void TouchBack()

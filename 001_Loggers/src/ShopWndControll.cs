@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 using TELRELIN.GameData;
 using TELRELIN.Network;
 using TELRELIN.NetworkTasks;
@@ -93,7 +92,7 @@ public class ShopWndControll : MonoBehaviour
 
     public void OpenFenceExpandSuccess(M2C_FenceExpand Protocol)
     {
-        ShowSuccess(3014, GData.PlayerParams.m_nHeroLimit);
+        ShowSuccess(3014, Protocol.nFenceLimit);
     }
 
     public void OpenItemExpandSuccess(M2C_ItemExpand Protocol)
@@ -138,13 +137,6 @@ public class ShopWndControll : MonoBehaviour
         {
             Destroy(m_Ask.gameObject);
         }
-        StartCoroutine(Leave(pNextWnd));
-    }
-
-    IEnumerator Leave(string pNextWnd)
-    {
-        yield return new WaitForEndOfFrame();
-        MainScreenControll.g_Instance.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        StartCoroutine(VestigesWndControll.Leave(pNextWnd));
     }
 }

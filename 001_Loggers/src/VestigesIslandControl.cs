@@ -26,8 +26,7 @@ public class VestigesIslandControl : MonoBehaviour
     public void OpenMap(_VESTIGESDATA_ Data)
     {
         m_List.SetActive(false);
-        m_VestigesMapControll = (Instantiate(Resources.Load("THSGUIEx/VestigesWnd/VestigesMap")) as GameObject).GetComponent<VestigesMapControll>();
-        m_VestigesMapControll.transform.parent = transform;
+        m_VestigesMapControll = VestigesWndControll.Create<VestigesMapControll>("VestigesMap", transform);
         m_VestigesMapControll.Open(Data);
     }
 

@@ -77,13 +77,13 @@ public class VestigesWndControll : MonoBehaviour
                 m_Menu.SetActive(false);
                 if (uID >= _VESTIGESDATA_.ISLAND)
                 {
-                    m_VestigesIslandControl = Create<VestigesIslandControl>("VestigesIsland");
+                    m_VestigesIslandControl = Create<VestigesIslandControl>("VestigesIsland", transform);
                     m_VestigesIslandControl.Open(Data);
                     m_NowScene = Scene.Island;
                 }
                 else
                 {
-                    m_VestigesMapControll = Create<VestigesMapControll>("VestigesMap");
+                    m_VestigesMapControll = Create<VestigesMapControll>("VestigesMap", transform);
                     m_VestigesMapControll.Open(Data);
                     m_NowScene = Scene.Map;
                 }
@@ -100,10 +100,10 @@ public class VestigesWndControll : MonoBehaviour
         }
     }
 
-    public T Create<T>(string pName) where T : Component
+    public static T Create<T>(string pName, Transform Parent) where T : Component
     {
         GameObject Obj = Instantiate(Resources.Load("THSGUIEx/VestigesWnd/" + pName)) as GameObject;
-        Obj.transform.parent = transform;
+        Obj.transform.parent = Parent;
         return Obj.GetComponent<T>();
     }
 
@@ -155,11 +155,14 @@ public class VestigesWndControll : MonoBehaviour
         StartCoroutine(Leave(pNextWnd));
     }
 
-    IEnumerator Leave(string pNextWnd)
+    /// <summary>
+    /// A window's leave: the open window goes, then the next one is made.
+    /// </summary>
+    public static IEnumerator Leave(string pNextWnd)
     {
         yield return new WaitForEndOfFrame();
-        m_MainScreenControll.LoadNextWnd(pNextWnd);
-        Destroy(gameObject);
+        MainScreenControll.g_Instance.DestroyNowWnd();
+        MainScreenControll.g_Instance.LoadNextWnd(pNextWnd);
     }
 
     /// <summary>
@@ -183,7 +186,7 @@ public class VestigesWndControll : MonoBehaviour
         }
         CalculationWnd pWnd = (Instantiate(Resources.Load("THSGUIEx/CalculationWnd/CalculationWnd")) as GameObject).GetComponent<CalculationWnd>();
         pWnd.transform.parent = GData.m_MainPanel.transform;
-        pWnd.Open(Protocol.uPointID, Protocol);
+        pWnd.Open(Protocol);
         m_MainScreenControll.OnMusic();
     }
 

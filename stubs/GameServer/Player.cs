@@ -17,7 +17,6 @@ namespace GameServer
 		public PlayerDBData m_Data = new PlayerDBData();
 		public long m_lLeader;
 		public string m_pToken = string.Empty;
-		public bool m_bMyCard;
 		public int m_nItemLimit = 100;
 		public int m_nFriendLimit = 20;
 		public uint m_uBattlePoint;

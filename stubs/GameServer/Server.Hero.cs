@@ -77,11 +77,7 @@ namespace GameServer
 			Player p = s.Player;
 			M2C_SellHeros reply = new M2C_SellHeros();
 			List<DB_HERO_DATA> heros = FreeHeros(p, m.Heros);
-			if (heros == null || heros.Count == 0)
-			{
-				reply.result = 1;
-			}
-			else
+			if (heros != null)
 			{
 				foreach (DB_HERO_DATA hero in heros)
 				{

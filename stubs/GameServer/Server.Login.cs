@@ -87,7 +87,7 @@ namespace GameServer
 			return p;
 		}
 
-		public void SendSelfData(Session s)
+		private void SendSelfData(Session s)
 		{
 			M2C_SelfData data = new M2C_SelfData();
 			data.data = s.Player.m_Data;

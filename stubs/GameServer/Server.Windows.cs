@@ -1,7 +1,6 @@
 // Stands in for the game server's answers to the main screen's windows: stage battles, shop purchases,
 // hero draws, friends seen, mail read and tutorial flags.
 using System;
-using System.Collections.Generic;
 using TELRELIN.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
@@ -31,7 +30,6 @@ namespace GameServer
 			Player p = s.Player;
 			_POINTDATA_ Point = _GAMEDATA_<uint, _POINTDATA_>.GetData(m.point);
 			M2C_CreateBattle reply = new M2C_CreateBattle();
-			reply.point = m.point;
 			if (Point == null || (Point.uOpen != 0 && !p.m_PointRecords.ContainsKey(Point.uOpen)) || p.GetEnergy(DateTime.Now) < Point.nAp)
 			{
 				reply.result = 1;
@@ -51,8 +49,6 @@ namespace GameServer
 			Player p = s.Player;
 			M2C_BattleResult reply = new M2C_BattleResult();
 			reply.uPointID = m.point;
-			reply.Heros = new List<DB_HERO_DATA>();
-			reply.Items = new List<DB_ITEM_DATA>();
 			_POINTDATA_ Point = _GAMEDATA_<uint, _POINTDATA_>.GetData(m.point);
 			if (m.win && p.m_uBattlePoint == m.point && Point != null)
 			{
@@ -92,42 +88,36 @@ namespace GameServer
 			s.Send(reply);
 		}
 
-		private void On(Session s, C2M_FenceExpand m)
+		private void Expand(Session s, int nPrice, ref int nLimit)
 		{
-			if (Pay(s.Player, _PRICEDATA_.GetFenceExpand()))
+			if (Pay(s.Player, nPrice))
 			{
-				s.Player.m_Data.heroLimit += EXPAND;
+				nLimit += EXPAND;
 			}
 			SendSelfData(s);
+		}
+
+		private void On(Session s, C2M_FenceExpand m)
+		{
+			Expand(s, _PRICEDATA_.GetFenceExpand(), ref s.Player.m_Data.heroLimit);
 			M2C_FenceExpand reply = new M2C_FenceExpand();
 			reply.nFenceLimit = s.Player.m_Data.heroLimit;
-			reply.lPoint = s.Player.m_Data.point + s.Player.m_Data.freePoint;
 			s.Send(reply);
 		}
 
 		private void On(Session s, C2M_ItemExpand m)
 		{
-			if (Pay(s.Player, _PRICEDATA_.GetItemExpand()))
-			{
-				s.Player.m_nItemLimit += EXPAND;
-			}
-			SendSelfData(s);
+			Expand(s, _PRICEDATA_.GetItemExpand(), ref s.Player.m_nItemLimit);
 			M2C_ItemExpand reply = new M2C_ItemExpand();
 			reply.nItemLimit = s.Player.m_nItemLimit;
-			reply.lPoint = s.Player.m_Data.point + s.Player.m_Data.freePoint;
 			s.Send(reply);
 		}
 
 		private void On(Session s, C2M_FriendExpand m)
 		{
-			if (Pay(s.Player, _PRICEDATA_.GetFriendExpand()))
-			{
-				s.Player.m_nFriendLimit += EXPAND;
-			}
-			SendSelfData(s);
+			Expand(s, _PRICEDATA_.GetFriendExpand(), ref s.Player.m_nFriendLimit);
 			M2C_FriendExpand reply = new M2C_FriendExpand();
 			reply.nFriendLimit = s.Player.m_nFriendLimit;
-			reply.lPoint = s.Player.m_Data.point + s.Player.m_Data.freePoint;
 			s.Send(reply);
 		}
 

@@ -55,13 +55,7 @@ namespace GameServer
 			{
 				pPath = Path.Combine(m_pDataFolder, "setting", name + ".xml");
 			}
-			if (!File.Exists(pPath))
-			{
-				return null;
-			}
-			XmlTextReader reader = new XmlTextReader(new StringReader(File.ReadAllText(pPath)));
-			reader.XmlResolver = null;
-			return reader;
+			return File.Exists(pPath) ? new XmlTextReader(pPath) : null;
 		}
 
 		public void Start(int port)

@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static int s_nSuppress;
         private static List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static List<Coroutine> s_Routines = new List<Coroutine>();
-        private static List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
+        private static List<Object> s_Destroys = new List<Object>();
         private static Dictionary<(Type, string), MethodInfo[]> s_Methods = new Dictionary<(Type, string), MethodInfo[]>();
         private static int s_nFrame;
         private static int s_nTick;
@@ -53,11 +53,11 @@ namespace UnityEngine
 
         private static void Reap()
         {
-            List<KeyValuePair<Object, float>> due = s_Destroys.FindAll(d => d.Value <= Time.time);
-            s_Destroys.RemoveAll(d => d.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> d in due)
+            List<Object> due = s_Destroys;
+            s_Destroys = new List<Object>();
+            foreach (Object o in due)
             {
-                DestroyNow(d.Key);
+                DestroyNow(o);
             }
             s_Behaviours.RemoveAll(b => b.m_bDestroyed);
         }
@@ -189,10 +189,6 @@ namespace UnityEngine
         {
             c.m_bAwoken = true;
             Call(c, "Awake");
-            if (c is Behaviour && ((Behaviour)c).enabled && !c.m_bDestroyed && c.m_GameObject.activeInHierarchy)
-            {
-                Call(c, "OnEnable");
-            }
         }
 
         internal static void ActiveChanged(GameObject go, bool bWas)
@@ -216,13 +212,9 @@ namespace UnityEngine
                 {
                     Awake(c);
                 }
-                else if (c.m_bAwoken && c is Behaviour && ((Behaviour)c).enabled)
-                {
-                    Call(c, bNow ? "OnEnable" : "OnDisable");
-                }
                 if (!bNow && c is MonoBehaviour)
                 {
-                    StopRoutines((MonoBehaviour)c, null);
+                    StopRoutines((MonoBehaviour)c);
                 }
             }
             foreach (Transform t in go.transform.m_Children.ToArray())
@@ -234,11 +226,11 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyLater(Object obj, float t)
+        internal static void DestroyLater(Object obj)
         {
             if (obj != null)
             {
-                s_Destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+                s_Destroys.Add(obj);
             }
         }
 
@@ -252,7 +244,7 @@ namespace UnityEngine
             Component comp = obj as Component;
             if (go != null)
             {
-                Kill(go, go.activeInHierarchy);
+                Kill(go);
                 Transform p = go.transform.m_Parent;
                 if (p != null)
                 {
@@ -262,7 +254,7 @@ namespace UnityEngine
             }
             else if (comp != null && !(comp is Transform))
             {
-                KillComponent(comp, comp.m_GameObject.activeInHierarchy);
+                KillComponent(comp);
                 Drop(comp.m_GameObject.m_Components, comp);
             }
             else if (comp == null)
@@ -271,20 +263,20 @@ namespace UnityEngine
             }
         }
 
-        private static void Kill(GameObject go, bool bActive)
+        private static void Kill(GameObject go)
         {
             foreach (Component c in go.m_Components.ToArray())
             {
-                KillComponent(c, bActive);
+                KillComponent(c);
             }
             foreach (Transform t in go.transform.m_Children.ToArray())
             {
-                Kill(t.gameObject, bActive && t.gameObject.m_bActive);
+                Kill(t.gameObject);
             }
             go.m_bDestroyed = true;
         }
 
-        private static void KillComponent(Component c, bool bActive)
+        private static void KillComponent(Component c)
         {
             if (c.m_bDestroyed)
             {
@@ -292,10 +284,6 @@ namespace UnityEngine
             }
             if (c.m_bAwoken)
             {
-                if (bActive && c is Behaviour && ((Behaviour)c).enabled)
-                {
-                    Call(c, "OnDisable");
-                }
                 Call(c, "OnDestroy");
             }
             c.m_bDestroyed = true;
@@ -335,7 +323,7 @@ namespace UnityEngine
             return found;
         }
 
-        internal static object Call(Component c, string pMethod)
+        private static object Call(Component c, string pMethod)
         {
             foreach (MethodInfo m in Methods(c.GetType(), pMethod))
             {
@@ -364,13 +352,13 @@ namespace UnityEngine
             return null;
         }
 
-        internal static void Send(GameObject go, string pMethod, object value, SendMessageOptions options)
+        internal static void Send(GameObject go, string pMethod, object value)
         {
             bool bFound = false;
             foreach (Component c in go.m_Components.ToArray())
             {
                 MethodInfo[] ms = Methods(c.GetType(), pMethod);
-                if (ms.Length == 0 || c.m_bDestroyed)
+                if (ms.Length == 0 || c.m_bDestroyed || !go.activeInHierarchy)
                 {
                     continue;
                 }
@@ -393,7 +381,7 @@ namespace UnityEngine
                     StartRoutine((MonoBehaviour)c, e);
                 }
             }
-            if (!bFound && options == SendMessageOptions.RequireReceiver)
+            if (!bFound)
             {
                 Debug.LogError("SendMessage " + pMethod + " has no receiver! (" + go.name + ")");
             }
@@ -420,11 +408,11 @@ namespace UnityEngine
             return r;
         }
 
-        internal static void StopRoutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopRoutines(MonoBehaviour owner)
         {
             foreach (Coroutine r in s_Routines)
             {
-                if (r.m_Owner == (object)owner && (routine == null || r.m_Stack.Contains(routine)))
+                if (r.m_Owner == (object)owner)
                 {
                     r.m_bDone = true;
                 }
@@ -454,10 +442,6 @@ namespace UnityEngine
                     continue;
                 }
                 object w = e.Current;
-                if (w is Coroutine && ((Coroutine)w).m_bDone)
-                {
-                    continue;
-                }
                 if (w is IEnumerator)
                 {
                     r.m_Stack.Push((IEnumerator)w);
@@ -504,10 +488,6 @@ namespace UnityEngine
                 else if (w is WWW)
                 {
                     bReady = ((WWW)w).isDone;
-                }
-                else if (w is Coroutine)
-                {
-                    bReady = ((Coroutine)w).m_bDone;
                 }
                 else
                 {
@@ -606,7 +586,7 @@ namespace UnityEngine
                 bool bAll = IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || (!bAll && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))))
+                    if (f.IsNotSerialized || (!bAll && (f.IsInitOnly || !f.IsPublic)))
                     {
                         continue;
                     }

@@ -7,11 +7,6 @@ namespace UnityEngine
 {
     public class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Object
     {
         [NonSerialized] private string m_Name = string.Empty;
@@ -42,11 +37,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !IsNull(o);
-        }
-
         public override bool Equals(object o)
         {
             return o is Object ? this == (Object)o : (o == null && m_bDestroyed);
@@ -55,11 +45,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
         }
 
         internal virtual Object CloneAsset()
@@ -74,31 +59,9 @@ namespace UnityEngine
             return Engine.Clone(original);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static void Destroy(Object obj)
         {
-            Object o = Engine.Clone(original);
-            Transform t = o is GameObject ? ((GameObject)o).transform : o is Component ? ((Component)o).transform : null;
-            if (t != null)
-            {
-                t.position = position;
-                t.localRotation = rotation;
-            }
-            return o;
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Engine.Clone(original);
-        }
-
-        public static void Destroy(Object obj, float t = 0f)
-        {
-            Engine.DestroyLater(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
+            Engine.DestroyLater(obj);
         }
     }
 
@@ -110,7 +73,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public override string name
         {
@@ -124,11 +86,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, object value = null) { m_GameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -138,18 +98,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_bEnabled; }
-            set
-            {
-                if (m_bEnabled == value)
-                {
-                    return;
-                }
-                m_bEnabled = value;
-                if (m_bAwoken && m_GameObject.activeInHierarchy)
-                {
-                    Engine.Call(this, value ? "OnEnable" : "OnDisable");
-                }
-            }
+            set { m_bEnabled = value; }
         }
     }
 
@@ -171,22 +120,9 @@ namespace UnityEngine
             return Engine.StartRoutine(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopRoutines(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.m_bDone = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
-            Engine.StopRoutines(this, null);
+            Engine.StopRoutines(this);
         }
     }
 
@@ -198,8 +134,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_bPlaceholder;
 
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, false) { }
 
@@ -245,7 +179,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             if (type == typeof(Transform))
             {
@@ -258,7 +192,7 @@ namespace UnityEngine
             return c;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
             {
@@ -279,7 +213,7 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public T[] GetComponents<T>()
+        private T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             foreach (Component c in m_Components)
@@ -318,20 +252,19 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
-            Engine.Send(this, methodName, value, options);
+            Engine.Send(this, methodName, value);
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform m_Parent;
         [NonSerialized] internal List<Transform> m_Children = new List<Transform>();
 
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent
         {
@@ -339,7 +272,7 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform p, bool worldPositionStays = true)
+        internal void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 world = position;
             GameObject go = gameObject;
@@ -389,23 +322,5 @@ namespace UnityEngine
             }
         }
 
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.m_Children.Find(c => c.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_Children.ToArray().GetEnumerator();
-        }
     }
 }

@@ -38,11 +38,6 @@ namespace UnityEngine
             return typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
-        }
-
         public static void UnloadUnusedAssets()
         {
         }
@@ -378,7 +373,7 @@ namespace UnityEngine
                     return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
                 }
                 Vector3 v = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
-                return t == typeof(Vector2) ? (object)(Vector2)v : v;
+                return t == typeof(Vector2) ? (object)new Vector2(v.x, v.y) : v;
             }
             return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }

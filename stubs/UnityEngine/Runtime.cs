@@ -10,30 +10,25 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale = 1f;
 
         internal static void Advance(float dt)
         {
-            deltaTime = dt * timeScale;
-            time += deltaTime;
+            time += dt * timeScale;
             realtimeSinceStartup += dt;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = realtimeSinceStartup = 0f;
+            time = realtimeSinceStartup = 0f;
             timeScale = 1f;
         }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323
+        Escape = 27
     }
 
     public static class Input
@@ -186,11 +181,9 @@ namespace UnityEngine
 
     }
 
-    public class YieldInstruction { }
+    public class WaitForEndOfFrame { }
 
-    public class WaitForEndOfFrame : YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float m_fSeconds;
 
@@ -225,11 +218,8 @@ namespace UnityEngine
     {
         private readonly byte[] m_Bytes;
 
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
-
         internal TextAsset(byte[] data) { m_Bytes = data; }
 
-        public byte[] bytes { get { return m_Bytes; } }
         public string text { get { return WWW.Decode(m_Bytes); } }
     }
 
@@ -241,7 +231,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool loop;
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = clip != null; }
@@ -258,13 +247,10 @@ namespace UnityEngine
 
     public class BoxCollider : Behaviour
     {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
     }
 
     public class ParticleEmitter : Behaviour
     {
-        public bool emit = true;
     }
 
     public class ParticleAnimator : Behaviour
@@ -274,10 +260,6 @@ namespace UnityEngine
 
     public class ParticleSystem : Behaviour
     {
-        public bool isPlaying { get; private set; } = true;
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public static class GUI

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient s_Client = new HttpClient();
 
@@ -19,13 +19,10 @@ namespace UnityEngine
         private string m_Error;
         private AssetBundle m_Bundle;
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, 0u) { }
 
         private WWW(string url, uint crc)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
@@ -86,7 +83,6 @@ namespace UnityEngine
         public bool isDone { get { return m_bDone; } }
         public float progress { get { return m_fProgress; } }
         public string error { get { return m_bDone ? m_Error : null; } }
-        public byte[] bytes { get { return m_bDone ? m_Bytes : null; } }
         public string text { get { return m_bDone && m_Bytes != null ? Decode(m_Bytes) : string.Empty; } }
 
         public AssetBundle assetBundle
@@ -100,8 +96,6 @@ namespace UnityEngine
                 return m_Bundle;
             }
         }
-
-        public void Dispose() { }
 
         internal static string Decode(byte[] data)
         {
@@ -153,17 +147,6 @@ namespace UnityEngine
         {
             Object o;
             return m_Assets.TryGetValue(Path.GetFileNameWithoutExtension(name), out o) ? o : null;
-        }
-
-        public Object Load(string name, Type type)
-        {
-            Object o = Load(name);
-            return type.IsInstanceOfType(o) ? o : null;
-        }
-
-        public bool Contains(string name)
-        {
-            return m_Assets.ContainsKey(Path.GetFileNameWithoutExtension(name));
         }
 
         public void Unload(bool unloadAllLoadedObjects)

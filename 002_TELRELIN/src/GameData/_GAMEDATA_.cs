@@ -50,7 +50,7 @@ namespace TELRELIN.GameData
         /// <summary>
         /// Each row element gives one Hashtable of its attributes; no reader gives null.
         /// </summary>
-        public static List<Hashtable> ReadTable(Func<string, XmlTextReader> reader, string name)
+        private static List<Hashtable> ReadTable(Func<string, XmlTextReader> reader, string name)
         {
             XmlTextReader xml = reader(name);
             if (xml == null)

@@ -31,8 +31,7 @@ namespace TELRELIN.GameData
             this.cHorizontal = _GAMEDATA_<uint, _SDIALOGDATA_>.GetByte("horizontal");
             this.pCaller = _GAMEDATA_<uint, _SDIALOGDATA_>.GetString("caller");
             this.pContent = _GAMEDATA_<uint, _SDIALOGDATA_>.GetString("content");
-            // Every row is indexed, group 0 included; the same group and id twice throws; Load
-            // clears this list before a reload.
+            // Every row is indexed, group 0 included; the same group and id twice throws.
             DialogCollection.Add((this.uGroup * 0x100000000UL) + base.id, this);
         }
 

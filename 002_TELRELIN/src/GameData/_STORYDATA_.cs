@@ -10,8 +10,7 @@ namespace TELRELIN.GameData
     public class _STORYDATA_ : _GAMEDATA_<_STORYDATA_>
     {
         /// <summary>
-        /// Load clears these lists before a new table, so loading the data a second time does
-        /// not add existing ids again.
+        /// Load clears these lists before a new table.
         /// </summary>
         protected static SortedList<uint, _STORYDATA_> MaidMainStory = new SortedList<uint, _STORYDATA_>();
         protected static SortedList<uint, _STORYDATA_> WitchMainStory = new SortedList<uint, _STORYDATA_>();

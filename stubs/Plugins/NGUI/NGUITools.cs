@@ -6,14 +6,13 @@ public static class NGUITools
     private static AudioSource mMusic;
     private static AudioSource mSound;
 
-    private static AudioSource Play(ref AudioSource pSource, string pName, AudioClip clip, bool bLoop)
+    private static AudioSource Play(ref AudioSource pSource, string pName, AudioClip clip)
     {
         if (pSource == null)
         {
             pSource = new GameObject(pName).AddComponent<AudioSource>();
         }
         pSource.clip = clip;
-        pSource.loop = bLoop;
         pSource.Play();
         return pSource;
     }
@@ -28,12 +27,12 @@ public static class NGUITools
             }
             return null;
         }
-        return Play(ref mMusic, "Music", clip, true);
+        return Play(ref mMusic, "Music", clip);
     }
 
     public static AudioSource PlaySound(AudioClip clip)
     {
-        return clip == null ? null : Play(ref mSound, "Sound", clip, false);
+        return clip == null ? null : Play(ref mSound, "Sound", clip);
     }
 
     public static void SetLayer(GameObject go, int layer)

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-    public new Camera camera
+    public Camera camera
     {
         get { return GetComponent<Camera>(); }
     }

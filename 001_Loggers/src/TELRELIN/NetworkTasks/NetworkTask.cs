@@ -146,8 +146,6 @@ namespace TELRELIN.NetworkTasks
 					break;
 				case ProtocolID.M2C_BattleResult:
 					M2C_BattleResult Battle = (M2C_BattleResult)pProtocol;
-					foreach (DB_HERO_DATA Hero in Battle.Heros) { Params.m_Heros[Hero.uniqID] = Hero; }
-					foreach (DB_ITEM_DATA Item in Battle.Items) { Params.m_Items[Item.UniqID] = Item; }
 					if (Main != null) { Main.BattleOver(Battle); }
 					break;
 				case ProtocolID.M2C_EnergyResume:
@@ -182,7 +180,7 @@ namespace TELRELIN.NetworkTasks
 					break;
 				case ProtocolID.M2C_CombineHero:
 					M2C_CombineHero Combine = (M2C_CombineHero)pProtocol;
-					if (Combine.result != 0) { break; }
+					if (Combine.result != 0) { if (target != null) { target.SendMessage("OnTimeout"); } break; }
 					foreach (long lFood in Combine.Foods) { Params.m_Heros.Remove(lFood); }
 					Params.m_Heros[Combine.Hero.uniqID] = Combine.Hero;
 					Params.m_lMoney = Combine.lMoney;

@@ -26,12 +26,6 @@ namespace TELRELIN.Debug.Loggers
 			Notice(string.Format(format, args));
 		}
 
-		public void Warning(string message)
-		{
-			if (m_Target != null)
-				m_Target.Warning(message);
-		}
-
 		public void Error(string message)
 		{
 			if (m_Target != null)

@@ -2,7 +2,6 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 {
 	public class DB_EXPLORE_DATA : ProtocolBase
 	{
-		public long uniqID;
 		public long endTime;
 	}
 }

@@ -3,6 +3,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 	public class DB_HEROBOOK_DATA : ProtocolBase
 	{
 		public uint heroID;
-		public byte flag;
 	}
 }

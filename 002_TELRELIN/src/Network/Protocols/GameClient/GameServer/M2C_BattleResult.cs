@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace TELRELIN.Network.Protocols.GameClient.GameServer
 {
 	public class M2C_BattleResult : ProtocolBase
@@ -9,7 +7,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 		public int nExp;
 		public int nMoney;
 		public DB_POINT_RECORD PointRecord;
-		public List<DB_HERO_DATA> Heros;
-		public List<DB_ITEM_DATA> Items;
 	}
 }

@@ -2,8 +2,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 {
 	public class M2C_DB_AWARD_DATA : ProtocolBase
 	{
-		public uint id;
-		public uint itemID;
-		public int count;
 	}
 }

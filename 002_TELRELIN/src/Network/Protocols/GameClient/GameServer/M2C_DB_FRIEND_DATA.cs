@@ -6,6 +6,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 		public long lLoginID;
 		public string pName;
 		public byte cLevel;
-		public uint uLeaderHeroID;
 	}
 }

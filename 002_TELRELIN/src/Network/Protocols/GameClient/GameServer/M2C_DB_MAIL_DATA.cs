@@ -5,7 +5,6 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 		public long lMailID;
 		public string pTitle;
 		public string pContent;
-		public long lSendTime;
 		public byte cRead;
 
 		public bool IsRead()

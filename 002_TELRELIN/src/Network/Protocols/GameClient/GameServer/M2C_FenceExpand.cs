@@ -3,6 +3,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 	public class M2C_FenceExpand : ProtocolBase
 	{
 		public int nFenceLimit;
-		public long lPoint;
 	}
 }

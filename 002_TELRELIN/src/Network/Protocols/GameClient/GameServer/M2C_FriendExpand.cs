@@ -3,6 +3,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 	public class M2C_FriendExpand : ProtocolBase
 	{
 		public int nFriendLimit;
-		public long lPoint;
 	}
 }

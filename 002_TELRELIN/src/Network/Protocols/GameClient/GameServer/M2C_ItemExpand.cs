@@ -3,6 +3,5 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 	public class M2C_ItemExpand : ProtocolBase
 	{
 		public int nItemLimit;
-		public long lPoint;
 	}
 }

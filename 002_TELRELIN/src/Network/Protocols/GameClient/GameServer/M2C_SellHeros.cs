@@ -2,7 +2,6 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
 {
 	public class M2C_SellHeros : ProtocolBase
 	{
-		public byte result;
 		public long[] Heros;
 		public long lMoney;
 	}
