@@ -343,6 +343,18 @@ public class HeroTests
 			Assert.Null(Slot(5));
 			Assert.Equal(2, GData.PlayerParams.m_Heros.Values.Count(x => x.heroID == 3));
 
+			// after a long press opened the detail, the next press and release is a plain release
+			int nPress = 0, nRelease = 0;
+			Slot(4).m_PressFunc = (d, s) => nPress++;
+			Slot(4).m_ReleaseFunc = () => nRelease++;
+			Tap(h, Slot(4), "OnPress", true);
+			h.Frame(100);
+			Tap(h, Slot(4), "OnRelease");
+			Tap(h, Slot(4), "OnPress", true);
+			Tap(h, Slot(4), "OnRelease");
+			h.Frame(100);
+			Assert.Equal(new[] { 1, 1 }, new[] { nPress, nRelease });
+
 			Back(h);
 			Assert.Equal(HeroWndControl.Scene.LIST, w.m_NowScene);
 		}

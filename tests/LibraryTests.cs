@@ -296,6 +296,11 @@ public class LibraryTests
         server.keepAlivePingTimeOutTime = 50;
         Assert.True(Run(() => gone.Count == 2, server));
         Assert.Equal(7ul, ((TcpEndPoint)gone[1]).ID);
+
+        // The closed end point connects again.
+        Assert.Equal(NetworkError.Success, client.StartConnect("127.0.0.1", port, 3000));
+        Assert.True(Run(() => results.Count == 2, client));
+        Assert.Equal(ConnectedResult.Success, results[1]);
         l.Stop();
     }
 
@@ -331,6 +336,8 @@ public class LibraryTests
         client.keepAlivePingIntervalTime = 0;
         client.Think();
         Assert.Equal(new byte[] { 2, 0, 1, 0 }, ReadN(raw, 4));
+        client.SendPong();
+        Assert.Equal(new byte[] { 2, 0, 2, 0 }, ReadN(raw, 4));
         l.Stop();
     }
 
@@ -346,7 +353,7 @@ public class LibraryTests
         Assert.InRange(w.ElapsedMilliseconds, 300, 2500);
         Assert.Equal(TcpEndPointBase.SOCKSETSTATE.SOCKET_NULL, c.SocketStatus);
 
-        // Refused tries are retried on the same client until the port listens.
+        // Refused tries are retried on the same end point until the port listens.
         results.Clear();
         TcpEndPoint r = new TcpEndPoint();
         r.Connected += (s, e) => results.Add(e.result);
@@ -356,6 +363,24 @@ public class LibraryTests
         l.Start();
         Assert.True(Run(() => results.Count > 0, r));
         Assert.Equal(new[] { ConnectedResult.Success }, results);
+        l.Stop();
+
+        // A try that stays pending (the listener's queue is full) ends at the time given too.
+        l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start(1);
+        port = (ushort)((IPEndPoint)l.LocalEndpoint).Port;
+        List<TcpClient> queued = new List<TcpClient>();
+        for (int i = 0; i < 3; i++)
+        {
+            queued.Add(new TcpClient());
+            queued[i].ConnectAsync(IPAddress.Loopback, port);
+        }
+        Assert.True(SpinWait.SpinUntil(() => queued.Count(x => x.Connected) >= 2, 2000));
+        results.Clear();
+        w.Restart();
+        c = Connect(port, results, 300);
+        Assert.Equal(new[] { ConnectedResult.TimeOut }, results);
+        Assert.InRange(w.ElapsedMilliseconds, 300, 2500);
         l.Stop();
     }
 }

@@ -75,11 +75,11 @@ public class PatchTests
             Encoding.UTF8.GetBytes(File.ReadAllText(x).Replace("id=\"675\" text=\"", "id=\"675\" text=\"P")))).ToArray());
         byte[] big = new byte[2500000];
         new Random(2).NextBytes(big);
+        string pSetting = Path.Combine(dir, "setting");
+        byte[] good = File.ReadAllBytes(pSetting);
         if (bad)
         {
-            string[] p = line.Split('\t');
-            p[2] = (uint.Parse(p[2]) ^ 1).ToString();
-            line = string.Join("\t", p);
+            File.WriteAllBytes(pSetting, good.Take(good.Length - 1).Append((byte)(good[good.Length - 1] ^ 1)).ToArray());
         }
         File.WriteAllText(Path.Combine(dir, "version.txt"), "protocol_version=7b\nmaintain=" + (bad ? 1 : 0) + "\nshow_set=5\nnew_set=3\n" + line + "\n"
             + Bundle(dir, "ui", ("Hello.prefab", Encoding.UTF8.GetBytes("UILabel\ntext = patched")), ("big.bytes", big))
@@ -95,14 +95,27 @@ public class PatchTests
             GameMainObject game = g.Start("setting=Patch", "patchurl=" + url);
             PatcherMainObject pm = null;
             Assert.True(g.RunUntil(() => (pm = GData.m_PatcherMainObject) != null));
-            Assert.True(g.RunUntil(() =>
+            bool Run(Func<bool> cond, int n = 3000) => g.RunUntil(() =>
             {
                 if (texts.LastOrDefault() != pm.m_UpdateStateText.text)
                 {
                     texts.Add(pm.m_UpdateStateText.text);
                 }
-                return pm.m_UpdateSucess;
-            }));
+                return cond();
+            }, n);
+
+            // A failed download is fetched again: the update waits until the server has the bundle.
+            Assert.True(Run(() => sw.ToString().Contains("sound 404") && (!bad || sw.ToString().Contains("setting CRC Mismatch"))));
+            Run(() => false, 30);
+            Assert.False(pm.m_UpdateSucess);
+            if (bad)
+            {
+                Assert.Null(pm.m_LoadSettingThread);
+                Assert.Equal("100200300400500", BootTests.String675());
+            }
+            Bundle(dir, "sound", ("Ping.txt", Encoding.UTF8.GetBytes("ping")));
+            File.WriteAllBytes(pSetting, good);
+            Assert.True(Run(() => pm.m_UpdateSucess));
             Console.SetOut(old);
             log = sw.ToString();
             Assert.Equal("7b", pm.m_ProtocolVersion);
@@ -141,9 +154,7 @@ public class PatchTests
             g.Start();
             string log;
             PatcherMainObject pm = Patch(g, true, out log, new List<string>());
-            Assert.Contains("setting CRC Mismatch", log);
-            Assert.Null(pm.m_LoadSettingThread);
-            Assert.Equal("100200300400500", BootTests.String675());
+            Assert.Equal("P100200300400500", BootTests.String675());
             Assert.Equal(1, pm.m_nIsMaintain);
 
             Assert.True(g.RunUntil(() => GData.taskScheduler != null && GData.TryGetTask(TaskType.TitleTask)));

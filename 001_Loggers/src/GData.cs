@@ -227,7 +227,7 @@ public static class GData
 
     public static void SendMessageForFieldTask(int messageID, object param)
     {
-        taskScheduler.PostMessage(TaskType.FieldTask, messageID, param);
+        taskScheduler.SendMessage(TaskType.FieldTask, messageID, param);
     }
 
     public static SERVERTYPE g_ServerType

@@ -515,7 +515,7 @@ public class HeroCombineControl : MonoBehaviour
 					}
 					else
 					{
-						pNotExpandHeroSet = pNullHeroSet.Clone();
+						pNotExpandHeroSet = pNotExpandHeroSet.Clone();
 					}
 					pNotExpandHeroSet.Center = stHeroPosition;
 					pNotExpandHeroSet.m_DragFunc = m_MainHeroCommonList.Drag;
@@ -1034,7 +1034,7 @@ public class HeroCombineControl : MonoBehaviour
 	
 	/// <summary>
 	/// Server reply with the updated hero. Achievement type 12 is counted on the local record, and
-	/// a new record is only built locally, never stored in m_AwardRecords.
+	/// a new record is added to m_AwardRecords.
 	/// </summary>
 	public void CombineHeroResponse(DB_HERO_DATA Hero)
 	{
@@ -1053,6 +1053,7 @@ public class HeroCombineControl : MonoBehaviour
 			AWARD_RECORD.AwardType = 12;
 			AWARD_RECORD.Count = 1;
 			AWARD_RECORD.UpdateTime = GData.ServerTime.Ticks;
+			GData.PlayerParams.m_AwardRecords.Add(AWARD_RECORD.AwardType, AWARD_RECORD);
 		}
 		
 		if (m_HeroWndControl != null)
@@ -1764,7 +1765,7 @@ public class HeroCombineControl : MonoBehaviour
 					}
 					else
 					{
-						pNotExpandHeroSet = pNullHeroSet.Clone();
+						pNotExpandHeroSet = pNotExpandHeroSet.Clone();
 					}
 					pNotExpandHeroSet.Center = stHeroPosition;
 					pNotExpandHeroSet.m_DragFunc = m_FoodHeroCommonList.Drag;

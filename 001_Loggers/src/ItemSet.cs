@@ -169,13 +169,13 @@ public class ItemSet : MonoBehaviour
     private void OnRelease()
     {
         // Runs only when no detail was opened, so releasing after a long press does not fire the
-        // release handler; the reset of m_IsDetail below therefore only applies to the false case.
+        // release handler; the release then clears m_IsDetail for the next press.
         if (m_ReleaseFunc != null && !m_IsDetail)
         {
             m_ReleaseFunc();
             StopAllCoroutines();
-            m_IsDetail = false;
         }
+        m_IsDetail = false;
     }
 
     /// <summary>

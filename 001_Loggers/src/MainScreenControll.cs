@@ -372,7 +372,7 @@ public class MainScreenControll : MonoBehaviour
     {
         // A click is ignored only when the draw screen is already open on its menu. With a draw
         // controller missing while DRAW is recorded, the screen reloads.
-        if (m_NowWnd != Wnd.DRAW || (m_DrawWndControl != null && m_DrawWndControl.m_NowScene != DrawWndControl.Scene.MENU))
+        if (m_NowWnd != Wnd.DRAW || (m_DrawWndControl == null || m_DrawWndControl.m_NowScene != DrawWndControl.Scene.MENU))
         {
             CallLeave("DrawWnd"); CheckTime();
         }

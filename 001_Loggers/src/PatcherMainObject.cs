@@ -110,6 +110,8 @@ public class PatcherMainObject : MonoBehaviour
                     if (!string.IsNullOrEmpty(abInfos.Values[i].Link.error))
                     {
                         UnityEngine.Debug.Log(abInfos.Values[i].Filename + " " + abInfos.Values[i].Link.error);
+                        abInfos.Values[i].Link = null;
+                        continue;
                     }
                     else if (abInfos.Keys[i] != "_setting")
                     {

@@ -185,8 +185,7 @@ public class RelationControl : MonoBehaviour
             if (pData == null) { break; }
             RelationSet OneRelation = (Instantiate(Prototype) as GameObject).GetComponent<RelationSet>();
             OneRelation.transform.parent = m_RelationGrid;
-            // Rows are 370 apart here, while the visibility maths above assumes 165.
-            OneRelation.transform.localPosition = new Vector3(0, -370 * i1, 0);
+            OneRelation.transform.localPosition = new Vector3(0, -165 * i1, 0);
             OneRelation.SetData(pData.id, m_Heros.ToArray());
             m_Relations.Add(OneRelation.gameObject);
             ++i1;

@@ -59,9 +59,6 @@ namespace TELRELIN.GameData
             {
                 return false;
             }
-            // m_qLastKey is never reset in Load, so after a reload the first row with the same id
-            // as the last one loaded before would continue that sequence instead of starting
-            // again.
             if (m_qLastKey / 0x10000 == key / 0x10000)
             {
                 key = (m_qLastKey = m_qLastKey + 1);
@@ -75,6 +72,7 @@ namespace TELRELIN.GameData
 
         public static void Load(List<Hashtable> Data_list)
         {
+            m_qLastKey = 0;
             _GAMEDATA_<uint, _DIALOGDATA_>.Load(Data_list, m_KeyFunc);
         }
 

@@ -64,6 +64,7 @@ namespace TELRELIN.GameData
 
         public static void Load(List<Hashtable> Data_list)
         {
+            m_qLastKey = 0;
             _GAMEDATA_<uint, _EFFECTDATA_>.Load(Data_list, m_KeyFunc);
         }
 

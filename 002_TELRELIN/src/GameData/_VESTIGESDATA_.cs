@@ -76,8 +76,9 @@ namespace TELRELIN.GameData
         public static void Load(List<Hashtable> Data_list)
         {
             // Both totals must be reset before loading because the constructors only ever raise
-            // them; g_MaxID is not reset here, so it can keep a value from an earlier load.
+            // them.
             g_MaxGroup = 0;
+            g_MaxID = 0;
             g_VestigesGroups.Clear();
             _GAMEDATA_<_VESTIGESDATA_>.Load(Data_list);
         }

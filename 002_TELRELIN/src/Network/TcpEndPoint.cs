@@ -241,7 +241,7 @@ namespace TELRELIN.Network
 
 		public NetworkError SendPong()
 		{
-			return SendBinary(new Byte[0], 0, PROTOCOL_TYPE.KEEPALIVE_PONG);
+			return SendBinary(new Byte[1], 1, PROTOCOL_TYPE.KEEPALIVE_PONG);
 		}
 
 		public NetworkError SendProtocol(ProtocolBase protcol)

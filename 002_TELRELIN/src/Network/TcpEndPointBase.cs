@@ -147,29 +147,47 @@ namespace TELRELIN.Network
 				// ソケットを作りだした
 				break;
 			case SOCKSETSTATE.SOCKET_PRECONNECTING:
+				if (m_socket == null)
+				{
+					m_socket = new TcpClient();
+					m_socket.NoDelay = true;
+					m_readstate = READSTATE.IDLE;
+				}
 				SetSocketStatus(SOCKSETSTATE.SOCKET_CONNECTING);
 				m_Aysncs = m_socket.BeginConnect(m_RemoteConnectingIP, m_RemoteConnectingPort, null, this);
 				break;
 			case SOCKSETSTATE.SOCKET_CONNECTING:
 				if (m_Aysncs.IsCompleted)
 				{
+					try
+					{
+						m_socket.EndConnect(m_Aysncs);
+					}
+					catch (SocketException)
+					{
+					}
 					if (m_socket.Connected)
 					{
 						SetSocketStatus(SOCKSETSTATE.SOCKET_CONNECT);
 						VC_ConnectResult(ConnectedResult.Success);
+						break;
 					}
-					else
+					//接続に失敗していたらやり直し
+					m_socket.Close();
+					m_socket = null;
+					SetSocketStatus(SOCKSETSTATE.SOCKET_PRECONNECTING);
+				}
+				TimeSpan span = DateTime.Now-m_ConnectStartTime;
+				if(span.TotalMilliseconds > m_ConnectTimeOutTime)
+				{
+					if (m_socket != null)
 					{
-						TimeSpan span = DateTime.Now-m_ConnectStartTime;
-						if(span.TotalMilliseconds > m_ConnectTimeOutTime)
-						{
-							SetSocketStatus(SOCKSETSTATE.SOCKET_NULL);
-							VC_ConnectResult(ConnectedResult.TimeOut);
-							return false;
-						}
-						//接続に失敗していたらやり直し
-						SetSocketStatus(SOCKSETSTATE.SOCKET_PRECONNECTING);
+						m_socket.Close();
+						m_socket = null;
 					}
+					SetSocketStatus(SOCKSETSTATE.SOCKET_NULL);
+					VC_ConnectResult(ConnectedResult.TimeOut);
+					return false;
 				}
 				break;
 			case SOCKSETSTATE.SOCKET_CONNECT:
@@ -182,9 +200,10 @@ namespace TELRELIN.Network
 				break;
 			case SOCKSETSTATE.SOCKET_CLOSING:
 				// 切断すべきだけど
-				if (m_socket.Connected)
+				if (m_socket != null)
 				{
-					m_socket.GetStream().Close();
+					if (m_socket.Connected)
+						m_socket.GetStream().Close();
 					m_socket.Close();
 					m_socket = null;
 				}
@@ -193,9 +212,10 @@ namespace TELRELIN.Network
 				return false;
 			case SOCKSETSTATE.SOCKET_ERRORCLOSING:
 				// 切断すべきってか、既にエラー
-				if(m_socket != null  && m_socket.Connected)
+				if(m_socket != null)
 				{
-					m_socket.GetStream().Close();
+					if (m_socket.Connected)
+						m_socket.GetStream().Close();
 					m_socket.Close();
 					m_socket = null;
 				}
@@ -423,7 +443,16 @@ namespace TELRELIN.Network
 		// false切断する
 		private Boolean ReadPacketSize(NetworkStream refstream)
 		{
-			int result = refstream.Read(readpacketsizebuffer, readpacketbufferpos, 3 - readpacketbufferpos);
+			int result = 0;
+			try
+			{
+				result = refstream.Read(readpacketsizebuffer, readpacketbufferpos, 3 - readpacketbufferpos);
+			}
+			catch (Exception e)
+			{
+				SocketExceptionError(e);
+				return false;
+			}
 			if (result == 0)
 			{
 				// 既に接続が切れているので処理を中断する
@@ -445,7 +474,16 @@ namespace TELRELIN.Network
 
 		private Boolean ReadPacketReading(NetworkStream refstream)
 		{
-			int result = refstream.Read(readpacketbuffer, readpacketbufferpos, readpacketsize - readpacketbufferpos);
+			int result = 0;
+			try
+			{
+				result = refstream.Read(readpacketbuffer, readpacketbufferpos, readpacketsize - readpacketbufferpos);
+			}
+			catch (Exception e)
+			{
+				SocketExceptionError(e);
+				return false;
+			}
 			if (result == 0)
 			{
 				// 既に接続が切れているので処理を中断する
