@@ -13,7 +13,7 @@ using TELRELIN.Network;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using Xunit;
 
-// Jobs 16 (setting tables) and 17 (TCP end point) of the TELRELIN library.
+// The TELRELIN library: setting tables and the TCP end point.
 public class LibraryTests
 {
     static string SettingDir()
@@ -45,7 +45,7 @@ public class LibraryTests
     static uint[] Ids<T>(IEnumerable<T> l) where T : _GAMEDATA_<uint, T>, new() => l.Select(x => x.id).ToArray();
 
     [Fact]
-    public void Job16_SettingTablesLoadAndAnswerQueries()
+    public void SettingTablesLoadAndAnswerQueries()
     {
         LoadAll();
         Assert.Equal(new uint[] { 1, 2, 10001 }, Ids(_VESTIGESDATA_.GetDegressDataList(0)));
@@ -100,7 +100,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void Job16_DrawCardColumnsBecomeEightRecords()
+    public void DrawCardColumnsBecomeEightRecords()
     {
         List<Hashtable> rows = new List<Hashtable>();
         for (int i = 0; i < 3; i++)
@@ -226,7 +226,7 @@ public class LibraryTests
         }
     }
 
-    // ---- job 17 ----
+    // ---- TCP end point ----
     static TcpListener Listen(out ushort port)
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);
@@ -265,7 +265,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void Job17_EndPointsConnectSendPingAndDisconnect()
+    public void EndPointsConnectSendPingAndDisconnect()
     {
         TcpListener l = Listen(out ushort port);
         List<ConnectedResult> results = new List<ConnectedResult>();
@@ -305,7 +305,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void Job17_WireIsFramedZlibAndPingGetsPong()
+    public void WireIsFramedZlibAndPingGetsPong()
     {
         TcpListener l = Listen(out ushort port);
         TcpEndPoint client = Connect(port, new List<ConnectedResult>());
@@ -342,7 +342,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void Job17_ClosedPortEndsInTimeOutAfterTheTimeGiven()
+    public void ClosedPortEndsInTimeOutAfterTheTimeGiven()
     {
         TcpListener l = Listen(out ushort port);
         l.Stop();
