@@ -374,7 +374,7 @@ namespace TELRELIN.Network
 					break;
 				if (!streamR.DataAvailable)
 					break;
-				if (ReadPacketSize(ref streamR) == false)
+				if (ReadPacket(ref streamR) == false)
 					break;
 			}
 		}
@@ -382,7 +382,7 @@ namespace TELRELIN.Network
 		
 
 		// パケット自信を構築して返す
-		public Boolean ReadPacketSize(ref NetworkStream refstream)
+		public Boolean ReadPacket(ref NetworkStream refstream)
 		{
 			Boolean result = false;
 			switch (m_readstate)
