@@ -866,15 +866,14 @@ public class HeroCombineControl : MonoBehaviour
 				Destroy(m_Par);
 			int nRank = m_NowSelectHero.rank;
 			// Rank 4 and up gets an aura effect, with rank capped at 6. The effect number is 490 +
-			// (rank-3) + element*10. Example: rank 5, element 2 gives 512, loaded as par0512. The
-			// *10 uses MAX_FOOD_LIMIT only for its value.
+			// (rank-3) + element*10. Example: rank 5, element 2 gives 512, loaded as par0512.
 			if (nRank >= 4)
 			{
 				if (nRank > 6)
 					nRank = 6;
 				int nLevel = (nRank - 3); 
-				int nMagic = 490 + nLevel + m_NowSelectHero.element * MAX_FOOD_LIMIT;
-				m_Par = GData.dataLoadManager.LoadObject("Data/par" + nMagic.ToString("0000") + "/par" + nMagic.ToString("0000")) as GameObject;
+				int nMagic = 490 + nLevel + m_NowSelectHero.element * 10;
+				m_Par = GData.dataLoadManager.LoadObject("Data/par" + nMagic.ToString("0000") + "/par" + nMagic.ToString("0000"));
 				if (m_Par != null)
 				{
 					m_Par = Instantiate(m_Par) as GameObject;
@@ -1041,8 +1040,8 @@ public class HeroCombineControl : MonoBehaviour
 		m_IsUpdate = true;
 		
 		//獲得成就
-		DB_AWARD_RECORD AWARD_RECORD = new DB_AWARD_RECORD();
-		if (GData.PlayerParams.m_AwardRecords.TryGetValue((byte)12, out AWARD_RECORD))
+		DB_AWARD_RECORD AWARD_RECORD;
+		if (GData.PlayerParams.m_AwardRecords.TryGetValue(12, out AWARD_RECORD))
 		{
 			AWARD_RECORD.Count += 1;
 			AWARD_RECORD.UpdateTime = GData.ServerTime.Ticks;
@@ -1111,7 +1110,7 @@ public class HeroCombineControl : MonoBehaviour
 		}
 		if (Hero.skill != m_NowSelectHero.skill)
 		{
-			m_SkillUp = Instantiate(GData.dataLoadManager.LoadObject("Data/par0166/par0166") as GameObject) as GameObject;
+			m_SkillUp = Instantiate(GData.dataLoadManager.LoadObject("Data/par0166/par0166")) as GameObject;
 			m_SkillUp.SetActive(true);
 			m_SkillUp.transform.parent = m_Text.transform;
 			m_SkillUp.layer = m_Text.layer;
@@ -1124,7 +1123,7 @@ public class HeroCombineControl : MonoBehaviour
 			Destroy(m_MagicCircle);
 			m_MagicCircle = null;
 		}
-		m_MagicCircle = Instantiate(GData.dataLoadManager.LoadObject("Data/par0172/par0172") as GameObject) as GameObject;
+		m_MagicCircle = Instantiate(GData.dataLoadManager.LoadObject("Data/par0172/par0172")) as GameObject;
 		m_MagicCircle.SetActive(true);
 		m_MagicCircle.transform.parent = m_Background.transform;
 		m_MagicCircle.gameObject.layer = m_Background.layer;
@@ -1159,7 +1158,7 @@ public class HeroCombineControl : MonoBehaviour
 				Destroy(m_Success);
 				m_Success = null;
 			}
-			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0169/par0169") as GameObject) as GameObject;
+			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0169/par0169")) as GameObject;
 			m_Success.SetActive(true);
 			m_Success.transform.parent = m_Text.transform;
 			m_Success.layer = m_Text.layer;
@@ -1201,7 +1200,7 @@ public class HeroCombineControl : MonoBehaviour
 				Destroy(m_Success);
 				m_Success = null;
 			}
-			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0168/par0168") as GameObject) as GameObject;
+			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0168/par0168")) as GameObject;
 			m_Success.SetActive(true);
 			m_Success.transform.parent = m_Text.transform;
 			m_Success.layer = m_Text.layer;
@@ -1229,7 +1228,7 @@ public class HeroCombineControl : MonoBehaviour
 				Destroy(m_Success);
 				m_Success = null;
 			}
-			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0167/par0167") as GameObject) as GameObject;
+			m_Success = Instantiate(GData.dataLoadManager.LoadObject("Data/par0167/par0167")) as GameObject;
 			m_Success.SetActive(true);
 			m_Success.transform.parent = m_Text.transform;
 			m_Success.layer = m_Text.layer;
