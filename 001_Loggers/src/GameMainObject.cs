@@ -300,7 +300,7 @@ public class GameMainObject : MonoBehaviour
     private void FirstSetup()
     {
         // FB AppId
-        UnityEngine.Debug.Log("AppID = " + TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData((uint)675).pString);
+        UnityEngine.Debug.Log("AppID = " + _GAMEDATA_<uint, _STRINGDATA_>.GetData(675).pString);
 
         if (FB.IsInitialized)
         {
@@ -313,16 +313,16 @@ public class GameMainObject : MonoBehaviour
                 {
                     FB.ActivateApp();
                 },
-                TELRELIN.GameData._GAMEDATA_<uint, TELRELIN.GameData._STRINGDATA_>.GetData((uint)675).pString,
+                _GAMEDATA_<uint, _STRINGDATA_>.GetData(675).pString,
                 delegate (bool shown)
                 {
                     if (shown)
                     {
-                        UnityEngine.Time.timeScale = 1f;
+                        Time.timeScale = 1f;
                     }
                     else
                     {
-                        UnityEngine.Time.timeScale = 0f;
+                        Time.timeScale = 0f;
                     }
                 }
             );

@@ -12,7 +12,7 @@ public class ItemSet : MonoBehaviour
 {
     /*====================  type define  ====================*/
     [HideInInspector]
-    public delegate void Click(DB_ITEM_DATA Hero, ItemSet NowItem);
+    public delegate void Click(DB_ITEM_DATA Item, ItemSet NowItem);
     [HideInInspector]
     public delegate void Drag(Vector2 Delta);
     [HideInInspector]

@@ -140,7 +140,7 @@ public class MainScreenControll : MonoBehaviour
             // Returning from a stage battle reopens the exploration screen but records BATTLE, so
             // the back key goes to the battle window.
             m_NowWndObj = (GameObject)GameObject.Instantiate(Resources.Load("THSGUIEx/VestigesWnd/VestigesWnd"));
-            m_NowWndObj.transform.parent = (this.transform);
+            m_NowWndObj.transform.parent = this.transform;
             m_VestigesWndControll = m_NowWndObj.GetComponent<VestigesWndControll>();
             m_VestigesWndControll.m_MainScreenControll = this;
             m_VestigesWndControll.Open();
@@ -304,7 +304,7 @@ public class MainScreenControll : MonoBehaviour
                 }
                 break;
             case Wnd.SHOP:
-                if ((m_ShopWndControll != null))
+                if (m_ShopWndControll != null)
                 {
                     m_ShopWndControll.TouchBack();
                 }
@@ -424,8 +424,7 @@ public class MainScreenControll : MonoBehaviour
         // Moving the mark to the current server time is what ends the rollover prompt. The empty
         // packet is sent to the server before the login check runs again.
         m_ChangeTime = GData.ServerTime;
-        C2M_NothingToDo Protocol = new C2M_NothingToDo();
-        NetworkTask.PostPacket(Protocol);
+        NetworkTask.PostPacket(new C2M_NothingToDo());
         CheckMonthLogin();
         return true;
     }
@@ -556,7 +555,7 @@ public class MainScreenControll : MonoBehaviour
     {
         //先读取Prefab
         m_NowWndObj = (GameObject)GameObject.Instantiate(Resources.Load("THSGUIEx/" + WndName + "/" + WndName));
-        m_NowWndObj.transform.parent = (this.transform);
+        m_NowWndObj.transform.parent = this.transform;
 
         switch (WndName)
         {
@@ -676,10 +675,10 @@ public class MainScreenControll : MonoBehaviour
             case "SetWnd":
                 if ((GData.PlayerParams.m_uFlag & 1) != 0 && (GData.PlayerParams.m_uFlag & 32) == 0)/*询问宣传信息*/
                 {
-                    M2C_DB_GOVERNMENT_DATA data_2 = new M2C_DB_GOVERNMENT_DATA();
+                    M2C_DB_GOVERNMENT_DATA data;
                     // Government entry 2 with uPic other than 1 picks tutorial 32. A missing entry
                     // or uPic 1 gives 33.
-                    if (GData.PlayerParams.m_GovernmentList.TryGetValue(2, out data_2) && data_2.uPic != 1)
+                    if (GData.PlayerParams.m_GovernmentList.TryGetValue(2, out data) && data.uPic != 1)
                     {
                         TutorialWnd.CreateTutorialWnd(32);
                     }
@@ -766,7 +765,7 @@ public class MainScreenControll : MonoBehaviour
     public void SetLeaderIcon()
     {
         long key = GData.PlayerParams.m_lLeader;
-        DB_HERO_DATA HeroData = new DB_HERO_DATA();
+        DB_HERO_DATA HeroData;
         // If the leader id is not among the owned heroes, or has no static data, the leader icon
         // is hidden. The other leader widgets keep whatever they showed before.
         if (GData.PlayerParams.m_Heros.TryGetValue(key, out HeroData))
@@ -774,7 +773,7 @@ public class MainScreenControll : MonoBehaviour
             if (HeroData.HeroData != null)
             {
                 m_MainLeaderLevel.text = (HeroData.level >= HeroData.GetLevelLimit()) ? "LV MAX" : "LV." + HeroData.level.ToString();
-                m_MainLeaderRank.text = (HeroData.rank).ToString();
+                m_MainLeaderRank.text = HeroData.rank.ToString();
                 m_MainLeaderIcon.gameObject.SetActive(true);
                 m_MainLeaderIcon.atlas = GData.dataLoadManager.LoadObject("Data/icon1/icon1").GetComponent<UIAtlas>();
                 m_MainLeaderIcon.spriteName = HeroData.HeroData.pSprite;

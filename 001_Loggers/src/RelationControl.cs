@@ -177,18 +177,18 @@ public class RelationControl : MonoBehaviour
         m_RelationGrid.DetachChildren();
 
         UnityEngine.Object Prototype = Resources.Load("THSGUIEx/HeroWnd/Relation");
-        int i1 = 0;
+        int nIndex = 0;
         // Loads relations by index until the table returns null; an empty table leaves no rows.
         do
         {
-            _RELATIONDATA_ pData = _RELATIONDATA_.GetByIndex(i1);
+            _RELATIONDATA_ pData = _RELATIONDATA_.GetByIndex(nIndex);
             if (pData == null) { break; }
             RelationSet OneRelation = (Instantiate(Prototype) as GameObject).GetComponent<RelationSet>();
             OneRelation.transform.parent = m_RelationGrid;
-            OneRelation.transform.localPosition = new Vector3(0, -165 * i1, 0);
+            OneRelation.transform.localPosition = new Vector3(0, -165 * nIndex, 0);
             OneRelation.SetData(pData.id, m_Heros.ToArray());
             m_Relations.Add(OneRelation.gameObject);
-            ++i1;
+            ++nIndex;
         }
         while (true);
     }
