@@ -91,12 +91,12 @@ namespace TELRELIN.GameData
             ParticleFade = 13,
             ParticleScale = 14,
             ParticleMoveDir = 15,
-            ParticleTraceLinear = 0x10,
-            ParticleParabola = 0x11,
-            ParticleDrag = 0x12,
-            ParticleRotate = 0x13,
+            ParticleTraceLinear = 16,
+            ParticleParabola = 17,
+            ParticleDrag = 18,
+            ParticleRotate = 19,
             PlaySound = 20,
-            EarthQuake = 0x15
+            EarthQuake = 21
         }
     }
 }

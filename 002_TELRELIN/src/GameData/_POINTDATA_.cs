@@ -11,8 +11,8 @@ namespace TELRELIN.GameData
     public class _POINTDATA_ : _GAMEDATA_<_POINTDATA_>
     {
         public const uint TUTORIAL_POINT = 100;
-        public const uint TUTORIAL_POINT2 = 0x65;
-        public const uint TUTORIAL_POINT3 = 0x66;
+        public const uint TUTORIAL_POINT2 = 101;
+        public const uint TUTORIAL_POINT3 = 102;
         protected static SortedList<ulong, _POINTDATA_> g_PointGroup = new SortedList<ulong, _POINTDATA_>();
         public uint uBeforeDialog1;
         public uint uBeforeDialog2;

@@ -8,8 +8,8 @@ namespace TELRELIN.GameData
     /// </summary>
     public class _PRICEDATA_ : _GAMEDATA_<_PRICEDATA_>
     {
-        public const uint ExploreStart = 0x65;
-        public const uint ExploreTimeStart = 0xc9;
+        public const uint ExploreStart = 101;
+        public const uint ExploreTimeStart = 201;
         public int Point;
         public int Money;
         public int Reputation;
@@ -66,39 +66,39 @@ namespace TELRELIN.GameData
             (_GAMEDATA_<uint, _PRICEDATA_>.GetData(500).nParam[0] == 1);
 
         public static bool OpenOneIABGift() =>
-            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f5).nParam[0] == 1);
+            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(501).nParam[0] == 1);
 
         public static int OneIABPoint() =>
-            _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f5).nParam[1];
+            _GAMEDATA_<uint, _PRICEDATA_>.GetData(501).nParam[1];
 
         /// <summary>
         /// Row 502 gives the hero id in param[0] and a byte value in param[1], cast down from int.
         /// </summary>
         public static DB_HERO_DATA GetOneIABHero(long LoginID) =>
-            DB_HERO_DATA.CreateHero((uint) _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f6).nParam[0], (byte) _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f6).nParam[1], LoginID);
+            DB_HERO_DATA.CreateHero((uint) _GAMEDATA_<uint, _PRICEDATA_>.GetData(502).nParam[0], (byte) _GAMEDATA_<uint, _PRICEDATA_>.GetData(502).nParam[1], LoginID);
 
         public static bool OpenFirstIAB() =>
-            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f7).nParam[0] == 1);
+            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(503).nParam[0] == 1);
 
         public static int GetFirstIABReputation() =>
-            _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f8).Reputation;
+            _GAMEDATA_<uint, _PRICEDATA_>.GetData(504).Reputation;
 
         public static int GetFirstIABMoney() =>
-            _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f8).Money;
+            _GAMEDATA_<uint, _PRICEDATA_>.GetData(504).Money;
 
         /// <summary>
         /// Row 504 feeds the reputation, money and hero of the same reward.
         /// </summary>
         public static DB_HERO_DATA GetFirstIABHero(long LoginID) =>
-            DB_HERO_DATA.CreateHero((uint) _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f8).nParam[0], (byte) _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f8).nParam[1], LoginID);
+            DB_HERO_DATA.CreateHero((uint) _GAMEDATA_<uint, _PRICEDATA_>.GetData(504).nParam[0], (byte) _GAMEDATA_<uint, _PRICEDATA_>.GetData(504).nParam[1], LoginID);
 
         public static bool IsActive() =>
-            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f9).nParam[0] == 1);
+            (_GAMEDATA_<uint, _PRICEDATA_>.GetData(505).nParam[0] == 1);
 
         public static int GetActiveRate() =>
-            _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x1f9).nParam[1];
+            _GAMEDATA_<uint, _PRICEDATA_>.GetData(505).nParam[1];
 
         public static long GetWorldBossPrice() =>
-            _GAMEDATA_<uint, _PRICEDATA_>.GetData(0x191).Point;
+            _GAMEDATA_<uint, _PRICEDATA_>.GetData(401).Point;
     }
 }

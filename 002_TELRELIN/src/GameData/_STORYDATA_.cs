@@ -66,7 +66,7 @@ namespace TELRELIN.GameData
                 case _GAMEDATA_.StoryType.MAIN_STORY:
                     // Main stories are split by id: ids above 5000 go to WitchMainStory, 5000 and
                     // below to MaidMainStory.
-                    if (base.id > 0x1388)
+                    if (base.id > 5000)
                     {
                         WitchMainStory.Add(base.id, this);
                     }
