@@ -20,7 +20,7 @@ public class LibraryTests
     {
         for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
         {
-            string p = Path.Combine(d.FullName, "001_Loggers", "Resources", "setting");
+            string p = Path.Combine(d.FullName, "Game", "Resources", "setting");
             if (Directory.Exists(p))
                 return p;
         }

@@ -18,7 +18,7 @@ namespace Example
         {
             if (args.Length > 0 && args[0] == "tables")
             {
-                Tables(args.Length > 1 ? args[1] : Path.Combine("001_Loggers", "Resources", "setting"));
+                Tables(args.Length > 1 ? args[1] : Path.Combine("Game", "Resources", "setting"));
             }
             else if (args.Length > 0 && args[0] == "material")
             {
